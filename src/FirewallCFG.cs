@@ -24,6 +24,8 @@ public class FirewallCFG : ScriptableObject
     [Header("Timers")]
     // As the user has just spawned in the firewall should not spawn in immediately
     public float startingGracePeriod;
+    // Nor before the player has descended this many floors
+    public int graceFloors;
     // How long the firewalls effect occurs for
     public float ImpactEffectDuration = 3;
     // How long the firewalls altered effect occurs for

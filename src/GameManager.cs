@@ -84,6 +84,8 @@ public class GameManager : MonoBehaviour
         // Loading into a runtime copy keeps the saved values out of the settings asset itself.
         settings = Instantiate(settings);
         settings.Load();
+
+        OnLevelStart();
     }
 
     private void InitRemoteVars()

@@ -17,7 +17,7 @@ public class ModalWindow : MonoBehaviour
     public RectTransform container;
     [SerializeField]
 	[HideInInspector]
-	private ModalPage myContent;
+	internal ModalPage myContent;
 	public Button OKButton;
 	public Dictionary<string, Button> Buttons = new Dictionary<string, Button>();
 	private Animator anim;

@@ -64,7 +64,7 @@ public class ObjectPooler : MonoBehaviour
         return newObj;
     }
 
-    public static Object SpawnObject(Object prefab, Vector3 position, Quaternion rotation, Transform parent)
+    public static Object SpawnObject(Object prefab, Vector3 position, Quaternion rotation, Transform parent = null)
     {
         return SpawnObject(prefab.name, prefab, position, rotation, parent);
     }

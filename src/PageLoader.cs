@@ -78,6 +78,7 @@ public class PageLoader : MonoBehaviour
             // DontSave stops editor preview instances from being written into the scene.
             g.hideFlags = HideFlags.DontSave;
 			contentInstance = g.GetComponent<ModalPage>();
+			GetComponentInParent<ModalWindow>().myContent = contentInstance;
         }
 
 		if (Application.isPlaying)

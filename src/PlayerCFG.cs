@@ -21,6 +21,15 @@ public class PlayerCFG : ScriptableObject
     /// </summary>
     public float PlatformBreakHeight;
     #endregion
+
+    #region Weapon
+    // Seconds between shots while firing
+    public float FireDelay;
+    // The push a shot gives the character it hits
+    public float KnockbackForce;
+    // The push back the shooter gets from each shot
+    public float recoilForce;
+    #endregion
     /// <summary>
     /// To lower the tick rate and make the game more retro
     /// </summary>

@@ -54,7 +54,7 @@ public class PlayerWeapon : MonoBehaviour
         yield return new WaitForSeconds(FIRE_DELAY);
       }
     }
-    public void Fire(bool fireInput)
+    public void Fire(bool fireInput = false)
     {
       // Only changes of input matter, so holding the button does not restart the routine each
       // frame.

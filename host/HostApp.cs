@@ -1,0 +1,52 @@
+// The Unity player's part: content, scene builder, the [RuntimeInitializeOnLoadMethod] methods, and
+// what the screen shows. Program feeds it standard input; tests call it directly.
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class HostApp
+{
+    public static void Start(int scene = 0)
+    {
+        Engine.Reset();
+        Content.Register();
+        SceneManager.sceneBuilder = i => { if (i == 2) LevelScene.Build(); else MenuScene.Build(); };
+        SceneManager.LoadScene(scene);
+        // After the first scene loads, as the player runs them.
+        var methods = typeof(Game).Assembly.GetTypes()
+            .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)));
+        foreach (var m in methods)
+            m.Invoke(null, null);
+    }
+
+    public static void Do(string commandLine)
+    {
+        Commands.Do(commandLine);
+    }
+
+    /// <summary>Scene, time scale and score; the popup PopupManager tracks and the open pages; the
+    /// active texts (object: text); the labels the last IMGUI pass drew.</summary>
+    public static string Screen()
+    {
+        var s = new StringBuilder();
+        s.AppendLine("scene " + SceneManager.GetActiveScene().buildIndex + "  timeScale " + Time.timeScale + "  score " + GameManager.Score);
+        var tracked = (GameObject)typeof(PopupManager).GetField("_basicPopupInst", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(PopupManager.inst);
+        s.AppendLine("popup " + (tracked != null ? tracked.name : "-") + "  pages "
+            + string.Join(", ", Object.FindObjectsOfType<ModalPage>().Select(p => p.name)));
+        foreach (var t in Object.FindObjectsOfType<Text>())
+            s.AppendLine("  " + (t.name == "Text" ? t.transform.parent.name + "/" : "") + t.name + ": " + t.text.Replace("\n", " / "));
+        var set = GameSaveData.inst;
+        s.AppendLine("settings SFX " + set.SFX_VOLUME + " MUSIC " + set.MUSIC_VOLUME + " SENSITIVITY " + set.INPUT_SENSITIVITY
+            + " INPUT " + set.INPUT_MODE + " companion " + set.selectedCompanion);
+        var music = GameObject.FindGameObjectWithTag("music")?.GetComponent<AudioSource>();
+        if (music != null)
+            s.AppendLine("music " + (music.isPlaying ? music.clip.name : "-"));
+        s.Append("gui " + string.Join(" | ", GUI.drawn));
+        return s.ToString();
+    }
+}

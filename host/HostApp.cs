@@ -2,6 +2,7 @@
 // what the screen shows. Program feeds it standard input; tests call it directly.
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,6 +13,7 @@ public static class HostApp
     public static void Start(int scene = 0)
     {
         Engine.Reset();
+        ReloadDomain(typeof(Game).Assembly, typeof(Facebook.Unity.FB).Assembly);
         Content.Register();
         SceneManager.sceneBuilder = i => { if (i == 2) LevelScene.Build(); else MenuScene.Build(); };
         SceneManager.LoadScene(scene);
@@ -21,6 +23,26 @@ public static class HostApp
             .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)));
         foreach (var m in methods)
             m.Invoke(null, null);
+    }
+
+    /// <summary>A new start begins with fresh statics, as a new player process does: each static
+    /// field goes back to its default and the static constructor runs again.</summary>
+    static void ReloadDomain(params Assembly[] assemblies)
+    {
+        foreach (var type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters))
+        {
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly)
+                    f.SetValue(null, f.FieldType.IsValueType ? System.Activator.CreateInstance(f.FieldType) : null);
+            if (type.TypeInitializer == null)
+                continue;
+            // Reflection will not run a static constructor twice; a call from IL does.
+            var rerun = new DynamicMethod("cctor", null, System.Type.EmptyTypes, type.Module, true);
+            var il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            rerun.Invoke(null, null);
+        }
     }
 
     public static void Do(string commandLine)

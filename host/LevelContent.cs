@@ -16,7 +16,9 @@ public static class LevelContent
     public static PlatformProp Decor;
     public static BiomeData[] Biomes;
 
-    /// <summary>Builds the prefabs and the biomes (LevelConfig.Fill calls it before the configs use them).</summary>
+    /// <summary>Builds the prefabs and the biomes (LevelConfig.Fill calls it before the configs use them).
+    /// Props are placed 0.1 above their tile's centre, 0.06 below the platform's top, so their
+    /// static colliders are raised to stand on it.</summary>
     public static void Build()
     {
         var angel = Prop("Angel", 0.2f, 0.3f);
@@ -51,11 +53,11 @@ public static class LevelContent
         var enemy = BuildEnemy(angel, Prop("Devil", 0.2f, 0.3f), tag);
         var barrel = BuildBarrel();
         var wall = PlatformProp(Prop("Wall", 0.16f, 0.6f), true, true);
-        Box(wall, 0.16f, 0.6f, false);
+        Box(wall, 0.16f, 0.6f, false, 0.36f);
         wall.AddComponent<Animator>();
         wall.AddComponent<PropWall>().bulletSound = Content.Clip("WallHit");
         var crate = PlatformProp(Prop("Crate", 0.16f, 0.16f), true, false);
-        Box(crate, 0.16f, 0.16f, true);
+        Box(crate, 0.16f, 0.16f, true, 0.14f);
         crate.AddComponent<LooseProp>().floormask = 1 << PlatformLayer;
         var decor = PlatformProp(Content.Prefab("Decor"), true, false);
         Decor = decor.GetComponent<PlatformProp>();
@@ -121,7 +123,7 @@ public static class LevelContent
     static GameObject BuildBarrel()
     {
         var b = PlatformProp(Prop("Barrel", 0.24f, 0.28f), true, false);
-        Box(b, 0.24f, 0.28f, false);
+        Box(b, 0.24f, 0.28f, false, 0.2f);
         b.AddComponent<AudioSource>();
         var breaker = Child("Breaker", b.transform);
         breaker.tag = "platform_destroyer";
@@ -271,10 +273,12 @@ public static class LevelContent
         return g;
     }
 
-    public static BoxCollider2D Box(GameObject g, float w, float h, bool trigger)
+    /// <summary>A box collider of w x h units, its centre y above the object.</summary>
+    public static BoxCollider2D Box(GameObject g, float w, float h, bool trigger, float y = 0)
     {
         var b = g.AddComponent<BoxCollider2D>();
         b.size = new Vector2(w, h);
+        b.offset = new Vector2(0, y);
         b.isTrigger = trigger;
         return b;
     }

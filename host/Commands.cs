@@ -11,7 +11,7 @@
 //   press NAME / lift NAME   pointer down / pointer up only
 //   drag NAME DX DY     pointer down (selects NAME), begin drag, drag by (DX, DY), end drag, up
 //   slider NAME V       set the Slider on NAME to V
-//   gui LABEL           queue an IMGUI click on LABEL, run one frame
+//   gui LABEL[|LABEL]   queue IMGUI clicks on the LABELs, run one frame (a label twice: its first two controls)
 //   guitext LABEL|TEXT  queue TEXT for the IMGUI text field after LABEL, run one frame
 //   guislider LABEL|V   queue V for the IMGUI slider after LABEL, run one frame
 //   scene N             load build index N
@@ -43,7 +43,7 @@ public static class Commands
         ["lift"] = a => Pointer(Find(a), Vector2.zero, EventTriggerType.PointerUp),
         ["drag"] = a => Drag(a),
         ["slider"] = a => { var n = Split(a, 1); Find(n.name).GetComponent<Slider>().value = n.nums[0]; },
-        ["gui"] = a => { GUI.QueueClick(a); Engine.Frame(); },
+        ["gui"] = a => { foreach (var l in a.Split('|')) GUI.QueueClick(l); Engine.Frame(); },
         ["guitext"] = a => { var i = a.IndexOf('|'); GUI.QueueText(a.Substring(0, i), a.Substring(i + 1)); Engine.Frame(); },
         ["guislider"] = a => { var i = a.IndexOf('|'); GUI.QueueSlider(a.Substring(0, i), Num(a.Substring(i + 1))); Engine.Frame(); },
         ["scene"] = a => SceneManager.LoadScene(int.Parse(a)),

@@ -1,6 +1,6 @@
 // The level scene (build index 2): the objects the level's scripts look up, wired as they expect,
 // and the level's input commands (touch controls, swipe, tilt, a tap on the camera texture).
-//   dpad DX DY     drag the dpad nub by (DX, DY) pixels and keep holding it ("lift Dpad" lets go)
+//   dpad DX DY     drag the stick by (DX, DY) pixels and keep holding it ("lift Stick" lets go)
 //   swipe DX DY    press the screen, a frame, release it (DX, DY) pixels away, a frame
 //   tilt X         tilt the device: Input.acceleration = (X, 0, 0)
 //   touch NAME     touch the camera texture where the world object NAME is
@@ -89,7 +89,8 @@ public static class LevelScene
             root.gameObject.SetActive(true);
         var player = UnityEngine.Object.Instantiate(gm.playerPrefab, PlayerStart, Quaternion.identity);
         cam.follow = player.transform;
-        // Last, so that its Start (the level start) finds everything else started.
+        // Last: its Start (the level start, which looks up the player, SFX and music) follows the
+        // other scene scripts' Start, whose listeners it calls.
         gm.gameObject.SetActive(true);
 
         foreach (var c in new Dictionary<string, Action<string>> {
@@ -150,9 +151,12 @@ public static class LevelScene
         touch.jumpButton = TouchButton(touch, "Jump", CFG.ControlsCFG.jump_pos, "OnJumpButtonDown", "OnJumpButtonUp");
         touch.fireButton = TouchButton(touch, "Fire", CFG.ControlsCFG.fire_pos, "OnFireButtonDown", "OnFireButtonUp");
         touch.abilityButton = TouchButton(touch, "Ability", CFG.ControlsCFG.ability_pos, "OnAbilityButtonDown", "OnAbilityButtonUp");
-        var stick = Content.Img(touch.transform, "DpadBase", 250, 250, CFG.ControlsCFG.stick_pos.x, CFG.ControlsCFG.stick_pos.y);
-        touch.dpad = TouchButton(touch, "Dpad", Vector2.zero, null, "OnDpadDragRelease", stick.transform);
-        Trigger(touch.dpad, EventTriggerType.Drag, "OnDpadDrag", touch);
+        // The stick: a touch area (dragged, and moved by DragInputs) over the base the controls
+        // hide, which holds the nub.
+        var stick = TouchButton(touch, "Stick", CFG.ControlsCFG.stick_pos, null, "OnDpadDragRelease");
+        Trigger(stick, EventTriggerType.Drag, "OnDpadDrag", touch);
+        var dpadBase = Content.Img(stick.transform, "DpadBase", 250, 250);
+        touch.dpad = Content.Btn(dpadBase.transform, "Dpad", "DPAD");
 
         var edit = Content.Ui("DragInputs", canvas, 1080, 1920).gameObject.AddComponent<DragInputs>();
         edit.enabled = false;
@@ -215,7 +219,7 @@ public static class LevelScene
     static void Dpad(string a)
     {
         var n = Commands.Split(a, 2);
-        Commands.Pointer(Commands.Find("Dpad"), new Vector2(n.nums[0], n.nums[1]), EventTriggerType.Drag);
+        Commands.Pointer(Commands.Find("Stick"), new Vector2(n.nums[0], n.nums[1]), EventTriggerType.Drag);
     }
 
     static void Swipe(string a)

@@ -15,6 +15,8 @@
 //   guitext LABEL|TEXT  queue TEXT for the IMGUI text field after LABEL, run one frame
 //   guislider LABEL|V   queue V for the IMGUI slider after LABEL, run one frame
 //   scene N             load build index N
+//   quit                close the player (Application.Quit), run one frame
+//   menu ASSET|ITEM     run ITEM of the inspector's context menu ([ContextMenu]) of the asset at Resources path ASSET
 //   show                print the screen (see HostApp.Screen)
 //   # ...               a comment
 // Level code adds its own commands to Commands.table (handler gets the rest of the line).
@@ -22,6 +24,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -47,6 +50,8 @@ public static class Commands
         ["guitext"] = a => { var i = a.IndexOf('|'); GUI.QueueText(a.Substring(0, i), a.Substring(i + 1)); Engine.Frame(); },
         ["guislider"] = a => { var i = a.IndexOf('|'); GUI.QueueSlider(a.Substring(0, i), Num(a.Substring(i + 1))); Engine.Frame(); },
         ["scene"] = a => SceneManager.LoadScene(int.Parse(a)),
+        ["quit"] = a => { Application.Quit(); Engine.Frame(); },
+        ["menu"] = a => Menu(Resources.Load<UnityEngine.Object>(a.Split('|')[0]), a.Split('|')[1]),
         ["show"] = a => Console.WriteLine(HostApp.Screen()),
     };
 
@@ -77,6 +82,12 @@ public static class Commands
         var parts = a.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         int n = parts.Length - count;
         return (string.Join(" ", parts.Take(n)), parts.Skip(n).Select(Num).ToArray());
+    }
+
+    static void Menu(UnityEngine.Object asset, string item)
+    {
+        asset.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item).Invoke(asset, null);
     }
 
     static KeyCode Key(string name)

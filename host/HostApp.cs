@@ -65,6 +65,13 @@ public static class HostApp
         var set = GameSaveData.inst;
         s.AppendLine("settings SFX " + set.SFX_VOLUME + " MUSIC " + set.MUSIC_VOLUME + " SENSITIVITY " + set.INPUT_SENSITIVITY
             + " INPUT " + set.INPUT_MODE + " companion " + set.selectedCompanion);
+        s.AppendLine("sliders " + string.Join(", ", Object.FindObjectsOfType<Slider>().Select(x => x.name + " " + x.value))
+            + "  mixer dB" + string.Concat(new[] { "MusicVolume", "EffectsVolume", "FirewallEfxVolume" }
+                .Select(n => Content.Mixer.GetFloat(n, out var db) ? " " + n + " " + db : "")));
+        var edit = Object.FindObjectOfType<DragInputs>();
+        if (edit != null)
+            s.AppendLine("controls" + (edit.enabled ? " (editing)" : "") + string.Concat(new[] { edit.fireBtn, edit.jumpBtn, edit.abilityBtn, edit.stickBtn }
+                .Select(b => " " + b.name + " " + (Vector2)b.localPosition + " alpha " + b.GetComponent<Image>().color.a)));
         var music = GameObject.FindGameObjectWithTag("music")?.GetComponent<AudioSource>();
         if (music != null)
             s.AppendLine("music " + (music.isPlaying ? music.clip.name : "-"));

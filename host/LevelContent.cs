@@ -105,10 +105,13 @@ public static class LevelContent
     static GameObject BuildEnemy(GameObject angel, GameObject devil, GameObject tag)
     {
         var e = PlatformProp(Character("Enemy", 0.24f, 0.32f, new Vector2(-3, -8), new Vector2(3, 8), new Vector2(0.2f, 0)), true, false);
+        // Raised like the other props, so that an enemy reused from the pool, still falling from
+        // its death, lands on its tile instead of sinking through it.
+        e.GetComponent<BoxCollider2D>().offset = e.transform.Find("Sprite").localPosition = new Vector2(0, 0.22f);
         var en = e.AddComponent<Enemy>();
         en.ccollider = en.hurtBox = e.GetComponent<BoxCollider2D>();
-        en.myGun = Weapon<PlayerWeapon>("EnemyGun", "shoot", null, 0.2f);
-        en.myKnife = Weapon<MeleeWeapon>("EnemyKnife", "stab", null, 0.15f);
+        en.myGun = Weapon<PlayerWeapon>("EnemyGun", "shoot", null, 0.2f, 0.26f);
+        en.myKnife = Weapon<MeleeWeapon>("EnemyKnife", "stab", null, 0.15f, 0.26f);
         en.myKnife.FIRE_DELAY = 0.5f;
         en.myKnife.fireSound = Content.Clip("Stab");
         en.angelPrefab = angel;
@@ -194,10 +197,10 @@ public static class LevelContent
     }
 
     /// <summary>A gun or knife: a prefab when parent is null, else a child of parent.</summary>
-    static T Weapon<T>(string name, string attackAnimation, Transform parent, float x) where T : PlayerWeapon
+    static T Weapon<T>(string name, string attackAnimation, Transform parent, float x, float y = 0.04f) where T : PlayerWeapon
     {
         var g = parent == null ? Content.Prefab(name) : Child(name, parent);
-        g.transform.localPosition = new Vector3(x, 0.04f);
+        g.transform.localPosition = new Vector3(x, y);
         g.AddComponent<AudioSource>();
         var w = g.AddComponent<T>();
         w.attackAnimation = attackAnimation;

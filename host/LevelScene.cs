@@ -1,10 +1,11 @@
 // The level scene (build index 2): the objects the level's scripts look up, wired as they expect,
 // and the level's input commands (touch controls, swipe, tilt, a tap on the camera texture).
-//   dpad DX DY     drag the stick by (DX, DY) pixels and keep holding it ("lift Stick" lets go)
+//   dpad DX DY     drag the stick's nub by (DX, DY) pixels and keep holding it ("lift Dpad" lets go)
 //   swipe DX DY    press the screen, a frame, release it (DX, DY) pixels away, a frame
 //   tilt X         tilt the device: Input.acceleration = (X, 0, 0)
 //   touch NAME     touch the camera texture where the world object NAME is
-//   level          print the round: player, camera, fire wall, platforms, props, tags, time
+//   level          print the round: player, camera, fire wall, platforms, props, tags, time, the
+//                  enemies, barrels, walls and tags in view, kills, barrels exploded, companion
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -151,12 +152,12 @@ public static class LevelScene
         touch.jumpButton = TouchButton(touch, "Jump", CFG.ControlsCFG.jump_pos, "OnJumpButtonDown", "OnJumpButtonUp");
         touch.fireButton = TouchButton(touch, "Fire", CFG.ControlsCFG.fire_pos, "OnFireButtonDown", "OnFireButtonUp");
         touch.abilityButton = TouchButton(touch, "Ability", CFG.ControlsCFG.ability_pos, "OnAbilityButtonDown", "OnAbilityButtonUp");
-        // The stick: a touch area (dragged, and moved by DragInputs) over the base the controls
-        // hide, which holds the nub.
-        var stick = TouchButton(touch, "Stick", CFG.ControlsCFG.stick_pos, null, "OnDpadDragRelease");
-        Trigger(stick, EventTriggerType.Drag, "OnDpadDrag", touch);
+        // The stick (moved by DragInputs) holds the base the controls hide, which holds the nub:
+        // the nub's EventTrigger (dragged) is the one DragInputs turns off while editing.
+        var stick = Content.Btn(touch.transform, "Stick", "STICK", null, null, null, CFG.ControlsCFG.stick_pos.x, CFG.ControlsCFG.stick_pos.y);
         var dpadBase = Content.Img(stick.transform, "DpadBase", 250, 250);
-        touch.dpad = Content.Btn(dpadBase.transform, "Dpad", "DPAD");
+        touch.dpad = TouchButton(touch, "Dpad", Vector2.zero, null, "OnDpadDragRelease", dpadBase.transform);
+        Trigger(touch.dpad, EventTriggerType.Drag, "OnDpadDrag", touch);
 
         var edit = Content.Ui("DragInputs", canvas, 1080, 1920).gameObject.AddComponent<DragInputs>();
         edit.enabled = false;
@@ -219,7 +220,7 @@ public static class LevelScene
     static void Dpad(string a)
     {
         var n = Commands.Split(a, 2);
-        Commands.Pointer(Commands.Find("Stick"), new Vector2(n.nums[0], n.nums[1]), EventTriggerType.Drag);
+        Commands.Pointer(Commands.Find("Dpad"), new Vector2(n.nums[0], n.nums[1]), EventTriggerType.Drag);
     }
 
     static void Swipe(string a)
@@ -256,17 +257,28 @@ public static class LevelScene
         var sfx = string.Join(" ", sources.SelectMany(s => s.oneShots).Select(c => c.name));
         foreach (var s in sources)
             s.oneShots.Clear();
+        // The enemies (> or < their facing), barrels, walls and tags within the camera's height.
+        var near = UnityEngine.Object.FindObjectsOfType<Transform>()
+            .Where(t => (t.GetComponent<Enemy>() ?? t.GetComponent<Barrel>() ?? t.GetComponent<PropWall>() ?? (Component)t.GetComponent<Collectable>()) != null
+                && Mathf.Abs(t.position.y - Camera.main.transform.position.y) < 4)
+            .Select(t => string.Format("{0} ({1:0.00}, {2:0.00}){3}", t.name.Replace("(Clone)", ""), t.position.x, t.position.y,
+                t.GetComponent<Enemy>() == null ? "" : t.localScale.x > 0 ? " >" : " <"));
+        var comp = UnityEngine.Object.FindObjectOfType<Companion>().transform;
         return string.Format(
             "player {0}  camera y {1:0.00}  firewall y {2:0.00}\n" +
             "floors {3}  platforms {4} (rows {5:0}..{6:0})  tiles {7}  props {8}: {9}\n" +
             "enemies {10}  tags {11}  ability {12} {13}  paused {14}  timeScale {15:0.00}  bullets shot {16} hit {17}\n" +
-            "sfx: {18}",
+            "sfx: {18}\n" +
+            "near: {19}\n" +
+            "kills {20}  barrels {21}  companion ({22:0.00}, {23:0.00}) bob {24:0.00}",
             p == null ? "none" : string.Format("({0:0.00}, {1:0.00}) v ({2:0.00}, {3:0.00}){4}", p.transform.position.x, p.transform.position.y,
                 p.Velocity.x, p.Velocity.y, p.IsDead ? " dead" : ""),
             Camera.main.transform.position.y, UnityEngine.Object.FindObjectOfType<FireWall>().transform.position.y,
             GameManager.Score, rows.Length, rows.Max(), rows.Min(),
             UnityEngine.Object.FindObjectsOfType<PlatformTile>().Length, PlatformProp.ActiveProps, string.Join(", ", props),
             Enemy.ActiveEnemies, AbilityManager.Tags, AbilityManager.HasAbility, AbilityManager.inst.ActiveAbility, GameManager.IsPaused,
-            Time.timeScale, CFG.Stats.data.BulletsShot, CFG.Stats.data.BulletsHit, sfx);
+            Time.timeScale, CFG.Stats.data.BulletsShot, CFG.Stats.data.BulletsHit, sfx, string.Join(", ", near),
+            CFG.Stats.data.EnemiesKilled, CFG.Stats.data.BarrelsExploded, comp.position.x, comp.position.y,
+            comp.Cast<Transform>().Select(t => t.localPosition.y).LastOrDefault());
     }
 }

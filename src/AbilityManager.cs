@@ -50,7 +50,7 @@ public class AbilityManager : MonoBehaviour
     private void OnDisable()
     {
         GameManager.onPowerupUsed -= OnPowerupUsed;
-        GameManager.onItemCollect -= OnItemCollect;
+        CustomEvent.RemoveListener("OnTagCollected", OnItemCollect);
     }
 
     // Update is called once per frame
@@ -70,8 +70,8 @@ public class AbilityManager : MonoBehaviour
 
     IEnumerator _showToast(string msg, float duration)
     {
-        Text txt = abilityToast.GetComponentInChildren<Text>();
-        Animator anim = abilityToast.GetComponentInChildren<Animator>();
+        Text txt = abilityToast.GetComponentInChildren<Text>(true);
+        Animator anim = abilityToast.GetComponentInChildren<Animator>(true);
         txt.text = msg;
         abilityToast.gameObject.SetActive(true);
         // The slide-in and slide-out clip is sped up so that both halves fit in the duration,
@@ -165,7 +165,6 @@ public class AbilityManager : MonoBehaviour
                 break;
         }
         GameManager.SFX.PlayOneShot(ACFG.AbilityUsed);
-        CustomEvent.InvokeEvent("OnAbilityUsed");
         ScreenEffects.SetAbilityAlert(false);
     }
 
@@ -311,7 +310,7 @@ public class AbilityManager : MonoBehaviour
 
     IEnumerator SkullNade()
     {
-        GameAnalytics.OnAbilityUsed("Pod");
+        GameAnalytics.OnAbilityUsed("Nades");
         Debug.Log("SKULL!");
         ShowToast(ACFG.NadesToast, abilityToastDuration);
         player.enableGrenades = true;

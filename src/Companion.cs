@@ -18,7 +18,7 @@ public class Companion : MonoBehaviour {
     GameObject mySprite;
     public Transform target;
     public GameObject spritePrefab;
-    Transform defaultTarget;
+    internal Transform defaultTarget;
     float defaultDist;
     public bool LoadFromBundle;
     private void Start()

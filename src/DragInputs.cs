@@ -82,7 +82,7 @@ public class DragInputs : MonoBehaviour
         abilityEv = abilityBtn.gameObject.AddComponent<EventTrigger>();
 
         //disable eventtriggers
-        nubEvents = stickBtn.GetComponentInChildren<EventTrigger>();
+        nubEvents = stickBtn.GetComponentInChildren<EventTrigger>(true);
         nubEvents.GetComponent<EventTrigger>().enabled = false;
         nubEvents.GetComponent<Button>().enabled = false;
         stickEv = stickBtn.gameObject.AddComponent<EventTrigger>();
@@ -195,7 +195,7 @@ public class DragInputs : MonoBehaviour
     /// </summary>
     void SetControlAlpha(Transform parent, float alpha)
     {
-        Image[] imgs = parent.GetComponentsInChildren<Image>();
+        Image[] imgs = parent.GetComponentsInChildren<Image>(true);
         foreach (var item in imgs)
         {
             var col = item.color;

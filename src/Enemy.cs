@@ -33,9 +33,9 @@ public class Enemy : MonoBehaviour {
         characterBody = GetComponent<CharacterBody>();
         // Weapons are instantiated on each enable, so a pooled enemy gains another gun and knife
         // every time it respawns.
-        myGun = Instantiate(myGun, anim.transform).GetComponentInChildren<PlayerWeapon>();
+        myGun = Instantiate(myGun, anim.transform).GetComponentInChildren<PlayerWeapon>(true);
 
-        myKnife = Instantiate(myKnife, anim.transform).GetComponentInChildren<MeleeWeapon>();
+        myKnife = Instantiate(myKnife, anim.transform).GetComponentInChildren<MeleeWeapon>(true);
 
         player = GameObject.FindObjectOfType<Player>();
 

@@ -54,7 +54,7 @@ public class FadeToWhite : MonoBehaviour
     {
         // Wait a little bit 
         yield return new WaitForSeconds(0.3f);
-        Fade(true, 1.5f);
+        Fade(false, 1.5f);
     }
 
     public void Update()

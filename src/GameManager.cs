@@ -81,8 +81,6 @@ public class GameManager : MonoBehaviour
 
         myStats = Stats.GetNewStats(myStats);
 
-        // Loading into a runtime copy keeps the saved values out of the settings asset itself.
-        settings = Instantiate(settings);
         settings.Load();
 
         OnLevelStart();
@@ -243,8 +241,6 @@ public class GameManager : MonoBehaviour
         GameAnalytics.OnLevelEnd("death");
         GameOver = true;
 
-        inst.expGiven = 0;
-
         PopupManager.inst.ShowGameOver();
         inst.OnGameOverEvent.InvokeEvent();
 
@@ -322,6 +318,7 @@ public class GameManager : MonoBehaviour
 
         goWindow.Hide();
         firewall.Reset();
+        StartCoroutine(FadeToWhite.Instance.Retry());
 
         float t = 0;
         Vector3 start = angel.transform.position;
@@ -347,7 +344,7 @@ public class GameManager : MonoBehaviour
 
         //Setup Companion's target
         var comp = Object.FindObjectOfType<Companion>();
-        comp.target = ply.transform;
+        comp.target = comp.defaultTarget = ply.transform;
 
         //Destroy the Corpse
         Destroy(husk.gameObject);

@@ -33,9 +33,9 @@ public class PlatformTile : MonoBehaviour
     {
         // Every child is handed back to the pooler, and children with no matching pool are
         // destroyed.
-        foreach(Transform prop in transform)
+        for(int i = transform.childCount - 1; i >= 0; i--)
         {
-            ObjectPooler.DespawnObject(prop.gameObject);
+            ObjectPooler.DespawnObject(transform.GetChild(i).gameObject);
         }
     }
 

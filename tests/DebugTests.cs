@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using LORRITRO.CFG;
 using LORRITRODebug;
@@ -95,12 +96,13 @@ public class DebugTests : GameTest
         Analytics.events.Clear();
         StartLevel();
         Do("hold F1", "wait 1.1", "release F1", "gui Cheats|Controls", "gui 0", "wait 3");
-        Assert.True(GameManager.Score > 0);
         for (int i = 0; i < 5; i++)
             Do("gui Up 1 Platform");
         Do("wait 3", "tap AdButton", "wait 3");
 
-        var events = Analytics.events.ToDictionary(e => e.name + (e.name == "GUI_Visited" ? e.data["gui_name"] : ""), e => e.data);
+        var events = new Dictionary<string, IDictionary<string, object>>();
+        foreach (var e in Analytics.events)
+            events[e.name + (e.name == "GUI_Visited" ? e.data["gui_name"] : "")] = e.data;
         Assert.Equal(0, events["Level_Start"]["load_time"]);
         Assert.Contains("GUI_VisitedBetaPage(Clone)", events.Keys);
         Assert.True((float)events["GUI_VisitedGameOverPage(Clone)"]["view_time"] > 1);

@@ -45,7 +45,11 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+        /// <summary>Live, by index, as Unity's: a child removed while iterating shifts the next one into its place.</summary>
+        public Transform GetChild(int index) { return children[index]; }
+
+        /// <summary>Live, by index, as Unity's: a child removed while iterating shifts the next one into its place.</summary>
+        public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {

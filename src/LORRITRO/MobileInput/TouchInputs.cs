@@ -291,9 +291,7 @@ namespace LORRITRO.MobileInput
         private void TiltUpdate()
         {
             TiltAxis = Input.acceleration;
-            // Acceleration is in g, so the nub moves at most about one unit and the axis comes out
-            // small; MoveInput doubles it to make up for that.
-            NubPosition = TiltAxis;
+            NubPosition = TiltAxis * dpadRadius;
             MovementAxis = dpad.transform.localPosition / dpadRadius;
             if (MovementAxis.x != 0)
             {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 
 namespace UnityEngine.Networking
 {
@@ -78,7 +77,9 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, "POST") { form = formData.data };
         }
 
-        /// <summary>The request runs in the background; the operation is done once the answer is in.</summary>
+        /// <summary>The answer is awaited here: frames run faster than real time, and a wait in the
+        /// background let a run or test move on (or end) before it came, where a player's next frame
+        /// has it. The coroutine waiting on the operation resumes at its next poll.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
@@ -98,20 +99,17 @@ namespace UnityEngine.Networking
             var request = new HttpRequestMessage(new HttpMethod(method), MapHost(url));
             if (form != null)
                 request.Content = new ByteArrayContent(form) { Headers = { { "Content-Type", "application/x-www-form-urlencoded" } } };
-            client.SendAsync(request).ContinueWith(task =>
+            try
             {
-                if (task.IsFaulted)
-                {
-                    isNetworkError = true;
-                    error = task.Exception.GetBaseException().Message;
-                }
-                else
-                {
-                    Answer((int)task.Result.StatusCode, task.Result.Content.ReadAsByteArrayAsync().Result);
-                }
-                Thread.MemoryBarrier();
-                op.isDone = true;
-            });
+                var response = client.Send(request);
+                Answer((int)response.StatusCode, response.Content.ReadAsByteArrayAsync().Result);
+            }
+            catch (Exception e)
+            {
+                isNetworkError = true;
+                error = e.GetBaseException().Message;
+            }
+            op.isDone = true;
             return op;
         }
 

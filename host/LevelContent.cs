@@ -113,6 +113,8 @@ public static class LevelContent
         en.myGun = Weapon<PlayerWeapon>("EnemyGun", "shoot", null, 0.2f, 0.26f);
         en.myKnife = Weapon<MeleeWeapon>("EnemyKnife", "stab", null, 0.15f, 0.26f);
         en.myKnife.FIRE_DELAY = 0.5f;
+        // A stab kicks back as lightly as a shot (the enemy config sets the gun's recoil only).
+        en.myKnife.RECOIL_FORCE = 0.01f;
         en.myKnife.fireSound = Content.Clip("Stab");
         en.angelPrefab = angel;
         en.devilPrefab = devil;

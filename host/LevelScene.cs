@@ -52,8 +52,10 @@ public static class LevelScene
 
         var spawner = Root<StageSpawner>("StageSpawner");
         float half = LevelContent.TilesPerPlatform * LevelContent.TileSize / 2;
-        spawner.leftSpawner = LevelContent.Child("LeftSpawner", spawner.transform, -0.4f - half, -1).transform;
-        spawner.rightSpawner = LevelContent.Child("RightSpawner", spawner.transform, 0.4f + half, -1).transform;
+        // The first row (elevation 0) at -1.5: the player stands on row k below the k-th floor mark
+        // (-3, -5, ...), so his floors are the elevation, which starts the biomes and their toasts.
+        spawner.leftSpawner = LevelContent.Child("LeftSpawner", spawner.transform, -0.4f - half, -1.5f).transform;
+        spawner.rightSpawner = LevelContent.Child("RightSpawner", spawner.transform, 0.4f + half, -1.5f).transform;
         spawner.platformPrefab = LevelContent.Platform.GetComponent<PlatformGen>();
         spawner.maxPlatforms = 5;
         spawner.verticalGap = 2;

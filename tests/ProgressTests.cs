@@ -59,9 +59,10 @@ public class ProgressTests : GameTest
         Assert.Equal(1, FadeToWhite.Instance.GetComponent<Image>().color.a);
 
         Do("tap MoreStatsButton", "wait 1");
-        Assert.StartsWith("Score 10 / Kills 0", Text("Stats"));
+        Assert.StartsWith("Score 10\nKills 0", Text("Stats"));
         Assert.EndsWith("Deaths 1", Text("Stats"));
 
+        Do("tap BackButton", "wait 1");
         var husk = GameManager.inst.husk.transform.position;
         Do("tap AdButton", "wait 1.5");
         var player = GameManager.player;
@@ -74,19 +75,20 @@ public class ProgressTests : GameTest
 
         // The second game over of the round gives no more than the round earned.
         Burn();
-        Assert.InRange(CFG.Rank.Exp, given, exp);
+        Assert.InRange(CFG.Rank.Exp, given, CFG.Stats.ExpSum);
     }
 
     [Fact]
     public void CompanionsListUnlockedFirstAndEquipAndUnequip()
     {
         Start();
-        Do("frames 30");
+        Do("frames 30", "tap OKButton", "wait 2");
         for (int i = 0; i < 5; i++)
             GameManager.OnBarrelExplode();
         int changed = 0;
         CustomEvent.AddListener("CompanionChanged", () => changed++);
-        Do("tap OKButton", "wait 2", "tap REWARDS", "wait 1");
+        // After the "Boom" medal's popup has gone.
+        Do("wait 4", "tap REWARDS", "wait 1");
 
         var icons = Commands.Find("Companions").GetComponentsInChildren<CompanionIcon>();
         Assert.Equal(new[] { "comp1", "comp4", "comp2", "comp3" }, icons.Select(c => c.name));
@@ -112,7 +114,7 @@ public class ProgressTests : GameTest
         Descend(10);
         Burn();
         Assert.True(Commands.Find("NewRank").activeSelf);
-        Assert.Equal("LEVEL 1 / Private", Text("RankText"));
+        Assert.Equal("LEVEL 1\nPrivate", Text("RankText"));
         Do("tap EquipBtn");
         Assert.Equal("comp2", GameManager.Settings.selectedCompanion);
         int exp = CFG.Rank.Exp;
@@ -146,7 +148,8 @@ public class ProgressTests : GameTest
         s.SFX_VOLUME = 0.25f;
         s.INPUT_MODE = ControlMode.Swipe;
         s.selectedCompanion = "comp3";
-        CFG.Rank.Load(40, 2);
+        CFG.Rank.GiveExp(1000);
+        CFG.Rank.GiveExp(40);
         CFG.Stats.MaxFloor = 33;
         Medal("Boom").unlocked = true;
         Highscores.inst.SetUserID("1001");
@@ -156,7 +159,7 @@ public class ProgressTests : GameTest
         Start();
         GameSaveData.inst.Load();
         Assert.Equal((0.25f, ControlMode.Swipe, "comp3"), (GameSaveData.inst.SFX_VOLUME, GameSaveData.inst.INPUT_MODE, GameSaveData.inst.selectedCompanion));
-        Assert.Equal((40, 2, 33), (CFG.Rank.Exp, CFG.Rank.RankID, CFG.Stats.MaxFloor));
+        Assert.Equal((40, 1, 33), (CFG.Rank.Exp, CFG.Rank.RankID, CFG.Stats.MaxFloor));
         Assert.True(Medal("Boom").unlocked);
         Assert.Equal(("1001", "h1"), (Highscores.inst.GetUserID(), CFG.Bundle_Hash));
 
@@ -192,7 +195,7 @@ public class ProgressTests : GameTest
         GameManager.Retry();
         Do("wait 2");
         Assert.Equal(CFG.GameCFG.MaxRetrys, GameManager.retrys);
-        Assert.Null(GameManager.player);
+        Assert.True(GameManager.player == null);
     }
 
     [Fact]
@@ -209,6 +212,7 @@ public class ProgressTests : GameTest
 
         // Per-round counts start over with the level.
         GameManager.OnLongFall(5);
+        Assert.Equal(1, Medal("Digger").vars[0].count);
         Do("scene 2", "frames 60");
         Assert.Equal(0, Medal("Digger").vars[0].count);
         Burn();

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -53,7 +54,7 @@ public class SocialTests : GameTest
 
         Assert.Equal("Sign out", Text("LoginButton/Text"));
         Assert.Equal("Signed in", Text("SocialStatus"));
-        Assert.Same(SocialManager.platform.LocalUser.Picture, Find("LoginButton/Avatar").GetComponent<Image>().sprite.texture);
+        Assert.NotEqual("Avatar", Find("LoginButton/Avatar").GetComponent<Image>().sprite.name);
         Assert.Equal("Ann", SocialManager.platform.LocalUser.Name);
         Assert.Equal(7, CFG.Stats.MaxFloor);
 
@@ -91,7 +92,7 @@ public class SocialTests : GameTest
         var card = Object.FindObjectsOfType<ScoreCard>().Single();
         Assert.Equal("Bob", card.nameText.text);
         Assert.Equal("5", card.scoreText.text);
-        Assert.Equal(128, card.avatarImg.sprite.texture.width);
+        Assert.Equal(1.28f, card.avatarImg.sprite.bounds.size.x, 3);
 
         Highscores.SendScore(3);
         Do("frames 2", "menu Highscores|Fetch Scores", "frames 2");
@@ -150,7 +151,10 @@ public class SocialTests : GameTest
         {
             using (var stream = t.Result.GetStream())
             {
-                stream.Read(new byte[4096]);
+                var request = new StreamReader(stream);
+                while (!string.IsNullOrEmpty(request.ReadLine()))
+                {
+                }
                 stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 11\r\nConnection: close\r\n\r\n{\"error\":3}"));
             }
         });

@@ -45,7 +45,6 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
-        /// <summary>Live, by index, as Unity's: a child removed while iterating shifts the next one into its place.</summary>
         public Transform GetChild(int index) { return children[index]; }
 
         /// <summary>Live, by index, as Unity's: a child removed while iterating shifts the next one into its place.</summary>

@@ -12,7 +12,10 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = string.Empty;
+        string m_Text = string.Empty;
+
+        /// <summary>Like the engine's, a null text is kept as empty.</summary>
+        public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
     }
 
     public class Image : Graphic

@@ -5,7 +5,7 @@
 //   tilt X         tilt the device: Input.acceleration = (X, 0, 0)
 //   touch NAME     touch the camera texture where the world object NAME is
 //   level          print the round: player, camera, fire wall, platforms, props, tags, time, the
-//                  enemies, barrels, walls and tags in view, kills, barrels exploded, companion
+//                  enemies, barrels, walls, loose props and tags in view, kills, barrels, companion
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -259,9 +259,10 @@ public static class LevelScene
         var sfx = string.Join(" ", sources.SelectMany(s => s.oneShots).Select(c => c.name));
         foreach (var s in sources)
             s.oneShots.Clear();
-        // The enemies (> or < their facing), barrels, walls and tags within the camera's height.
+        // The enemies (> or < their facing), barrels, walls, loose props and tags within the camera's height.
         var near = UnityEngine.Object.FindObjectsOfType<Transform>()
-            .Where(t => (t.GetComponent<Enemy>() ?? t.GetComponent<Barrel>() ?? t.GetComponent<PropWall>() ?? (Component)t.GetComponent<Collectable>()) != null
+            .Where(t => (t.GetComponent<Enemy>() ?? t.GetComponent<Barrel>() ?? t.GetComponent<PropWall>() ?? t.GetComponent<LooseProp>()
+                    ?? (Component)t.GetComponent<Collectable>()) != null
                 && Mathf.Abs(t.position.y - Camera.main.transform.position.y) < 4)
             .Select(t => string.Format("{0} ({1:0.00}, {2:0.00}){3}", t.name.Replace("(Clone)", ""), t.position.x, t.position.y,
                 t.GetComponent<Enemy>() == null ? "" : t.localScale.x > 0 ? " >" : " <"));

@@ -14,6 +14,7 @@ public class ActionTests : GameTest
     static Vector3 At => Player.transform.position;
     static GameObject TagPrefab => Prefab("Enemy").GetComponent<Enemy>().deathSpawnObject;
     static string Toast => AbilityManager.inst.abilityToast.GetComponentInChildren<Text>(true).text;
+    static readonly string[] AbilityNames = { "Drill", "Boots", "Freeze", "BulletTime", "SpeedUp", "Clear", "Pod", "Nades" };
 
     /// <summary>The level, after the given frames, with no props but those a test places, and the
     /// fire wall still unless asked (the debug overlay's toggles).</summary>
@@ -38,7 +39,7 @@ public class ActionTests : GameTest
         return (GameObject)ObjectPooler.SpawnObject(Prefab(name), at, Quaternion.identity, tile);
     }
 
-    /// <summary>An enemy on the tile dx from the player, dy rows down, facing the player or away.</summary>
+    /// <summary>An enemy on the tile dx from the player, rows down, facing the player or away.</summary>
     static Enemy PlaceEnemy(float dx, int rows, bool facingPlayer)
     {
         var enemy = Place("Enemy", At.x + dx, At.y - 0.32f - 2 * rows).GetComponent<Enemy>();
@@ -175,7 +176,7 @@ public class ActionTests : GameTest
         Analytics.events.Clear();
         Do("key D");
         Assert.False(AbilityManager.HasAbility);
-        Assert.Single(Analytics.events, e => e.name == "Ability_Used");
+        Assert.Equal(AbilityNames[ability], Analytics.events.Single(e => e.name == "Ability_Used").data["ability_name"]);
         Do("wait 12");
         AssertAbilitiesEnded();
     }
@@ -226,8 +227,7 @@ public class ActionTests : GameTest
             Do("wait " + (durations[i] + 1));
             AssertAbilitiesEnded();
         }
-        Assert.Equal(new[] { "Drill", "Boots", "Freeze", "BulletTime", "SpeedUp", "Clear", "Pod", "Nades" },
-            Analytics.events.Where(e => e.name == "Ability_Used").Select(e => (string)e.data["ability_name"]));
+        Assert.Equal(AbilityNames, Analytics.events.Where(e => e.name == "Ability_Used").Select(e => (string)e.data["ability_name"]));
         Assert.DoesNotContain("Exception", Log);
     }
 
@@ -302,10 +302,10 @@ public class ActionTests : GameTest
         wall.Freeze(2);
         Do("wait 1.9");
         Assert.Equal(y, wall.transform.position.y);
-        Do("wait 0.2", "wait 1");
-        float speed1 = y - wall.transform.position.y;
+        Do("wait 0.1", "wait 1");
+        float first = y - wall.transform.position.y;
         Do("wait 1");
-        Assert.True(y - speed1 - wall.transform.position.y > speed1 && speed1 > 0);
+        Assert.True(y - wall.transform.position.y - first > first && first > 0);
 
         // Never farther than maxDistance above the player.
         Player.transform.position += Vector3.down * 4;

@@ -222,7 +222,7 @@ public static partial class Content
         return t;
     }
 
-    public static Image Img(Transform parent, string name, float w = 100, float h = 100, float x = 0, float y = 0)
+    public static Image Img(Transform parent, string name, float w, float h, float x = 0, float y = 0)
     {
         var i = Ui(name, parent, w, h, x, y).gameObject.AddComponent<Image>();
         i.sprite = BlankSprite(name);
@@ -231,7 +231,7 @@ public static partial class Content
 
     /// <summary>A button with an image and a "Text" child; target.method, when given, is its
     /// inspector onClick handler.</summary>
-    public static Button Btn(Transform parent, string name, string label, Object target = null, string method = null, object arg = null, float x = 0, float y = 0)
+    public static Button Btn(Transform parent, string name, string label, Object target, string method, object arg, float x, float y)
     {
         var rt = Ui(name, parent, 300, 80, x, y);
         rt.gameObject.AddComponent<Image>();
@@ -242,9 +242,9 @@ public static partial class Content
         return b;
     }
 
-    public static Slider Slide(Transform parent, string name, float x = 0, float y = 0)
+    public static Slider Slide(Transform parent, string name, float y)
     {
-        var s = Ui(name, parent, 400, 40, x, y).gameObject.AddComponent<Slider>();
+        var s = Ui(name, parent, 400, 40, 0, y).gameObject.AddComponent<Slider>();
         s.minValue = 0;
         s.maxValue = 1;
         return s;

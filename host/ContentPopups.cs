@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using LORRITRO.Unlockables;
 
 public static partial class Content
 {
@@ -83,9 +82,9 @@ public static partial class Content
         return p;
     }
 
-    static SwitchButton Switch(Transform parent, string name, float y)
+    static SwitchButton Switch(Transform parent, float y)
     {
-        var b = Btn(parent, name, "TOUCH | SWIPE", null, null, null, 0, y);
+        var b = Btn(parent, "ControlMode", "TOUCH | SWIPE", null, null, null, 0, y);
         var s = b.gameObject.AddComponent<SwitchButton>();
         s.higlightRect = Img(b.transform, "Highlight", 150, 80).transform as RectTransform;
         s.onValueChanged = new UnityEvent();
@@ -98,12 +97,12 @@ public static partial class Content
         p.settings = Cfg.settings;
         p.mixer = Mixer;
         Label(p.transform, "SensitivityLabel", "Sensitivity", 0, 400);
-        p.controlSensitivity = Slide(p.transform, "Sensitivity", 0, 340);
+        p.controlSensitivity = Slide(p.transform, "Sensitivity", 340);
         Label(p.transform, "SFXLabel", "Sound effects", 0, 260);
-        p.soundEffectVolume = Slide(p.transform, "SFX", 0, 200);
+        p.soundEffectVolume = Slide(p.transform, "SFX", 200);
         Label(p.transform, "MusicLabel", "Music", 0, 120);
-        p.musicVolume = Slide(p.transform, "Music", 0, 60);
-        p.controlMode = Switch(p.transform, "ControlMode", -80);
+        p.musicVolume = Slide(p.transform, "Music", 60);
+        p.controlMode = Switch(p.transform, -80);
         Btn(p.transform, "CustomizeButton", "CUSTOMIZE CONTROLS", p, "customizeControls", null, 0, -250);
         return p;
     }
@@ -178,7 +177,7 @@ public static partial class Content
         badge.badgeImg = Img(badge.transform, "Badge", 100, 100, -300);
         badge.rankTitle = Label(badge.transform, "RankTitle", "", -50, 30);
         badge.rankLvl = Label(badge.transform, "RankLevel", "", 250, 30);
-        badge.rankPercent = Slide(badge.transform, "RankProgress", 0, -40);
+        badge.rankPercent = Slide(badge.transform, "RankProgress", -40);
 
         var medal = (RectTransform)Prefab("MedalItem", true).transform;
         medal.sizeDelta = new Vector2(760, 100);
@@ -235,10 +234,10 @@ public static partial class Content
 
         p.settings = Cfg.settings;
         p.mixer = Mixer;
-        p.controlSensitivity = Slide(p.transform, "Sensitivity", 0, -20);
-        p.soundEffectVolume = Slide(p.transform, "SFX", 0, -80);
-        p.musicVolume = Slide(p.transform, "Music", 0, -140);
-        p.controlMode = Switch(p.transform, "ControlMode", -220);
+        p.controlSensitivity = Slide(p.transform, "Sensitivity", -20);
+        p.soundEffectVolume = Slide(p.transform, "SFX", -80);
+        p.musicVolume = Slide(p.transform, "Music", -140);
+        p.controlMode = Switch(p.transform, -220);
         Btn(p.transform, "CustomizeButton", "CUSTOMIZE CONTROLS", p, "customizeControls", null, 0, -320);
         Btn(p.transform, "HomeButton", "HOME", p, "HomeButton", null, -200, -440);
         Btn(p.transform, "RetryButton", "RETRY", p, "RetryButton", null, 200, -440);
@@ -262,7 +261,7 @@ public static partial class Content
         p.txtScore = Label(p.transform, "Score", "{0}", 0, 350);
         p.txtExp = Label(p.transform, "Exp", "+{0} EXP", 0, 250);
         p.lvText = Label(p.transform, "Level", "LV {0} {1}", 0, 180);
-        p.expSlider = Slide(p.transform, "ExpSlider", 0, 130);
+        p.expSlider = Slide(p.transform, "ExpSlider", 130);
         p.newBest = Label(p.transform, "NewBest", "NEW BEST!", -200, 60).transform as RectTransform;
         p.newRank = Label(p.transform, "NewRank", "RANK UP!", 200, 60).transform as RectTransform;
         p.medalContainer = Ui("Medals", p.transform, 760, 100, 0, -50);

@@ -11,14 +11,14 @@ public static class LevelConfig
     {
         LevelContent.Build();
 
-        Physics(cfg.playerPhysics, 18, 0.25f, 8, 0.02f);
+        Physics(cfg.playerPhysics, 0.25f, 8, 0.02f);
         cfg.playerPhysics.speed = 2.5f;
         cfg.playerPhysics.accelSpeed = 25;
         cfg.playerPhysics.maxSpeed = 3;
         cfg.playerPhysics.MovePhysForce = 12;
         cfg.playerPhysics.JumpForce = 1;
         cfg.playerPhysics.PlatformBreakHeight = 4;
-        Physics(cfg.enemyPhysics, 18, 1.2f, 6, 0.01f);
+        Physics(cfg.enemyPhysics, 1.2f, 6, 0.01f);
 
         var fw = cfg.firewallCFG;
         fw.speed = 0.5f;
@@ -58,9 +58,9 @@ public static class LevelConfig
         };
     }
 
-    static void Physics(PlayerCFG p, float gravity, float fireDelay, float knockback, float recoil)
+    static void Physics(PlayerCFG p, float fireDelay, float knockback, float recoil)
     {
-        p.Gravity = gravity;
+        p.Gravity = 18;
         p.FireDelay = fireDelay;
         p.KnockbackForce = knockback;
         p.recoilForce = recoil;

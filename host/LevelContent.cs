@@ -52,18 +52,18 @@ public static class LevelContent
 
         var enemy = BuildEnemy(angel, Prop("Devil", 0.2f, 0.3f), tag);
         var barrel = BuildBarrel();
-        var wall = PlatformProp(Prop("Wall", 0.16f, 0.6f), true, true);
+        var wall = PlatformProp(Prop("Wall", 0.16f, 0.6f), true);
         Box(wall, 0.16f, 0.6f, false, 0.36f);
         wall.AddComponent<Animator>();
         wall.AddComponent<PropWall>().bulletSound = Content.Clip("WallHit");
-        var crate = PlatformProp(Prop("Crate", 0.16f, 0.16f), true, false);
+        var crate = PlatformProp(Prop("Crate", 0.16f, 0.16f), false);
         Box(crate, 0.16f, 0.16f, true, 0.14f);
         crate.AddComponent<LooseProp>().floormask = 1 << PlatformLayer;
-        var decor = PlatformProp(Content.Prefab("Decor"), true, false);
+        var decor = PlatformProp(Content.Prefab("Decor"), false);
         Decor = decor.GetComponent<PlatformProp>();
         Decor.props = new[] {
-            PlatformProp(Prop("Vine", 0.08f, 0.24f), true, false).GetComponent<PlatformProp>(),
-            PlatformProp(Prop("Rock", 0.16f, 0.08f), true, false).GetComponent<PlatformProp>() };
+            PlatformProp(Prop("Vine", 0.08f, 0.24f), false).GetComponent<PlatformProp>(),
+            PlatformProp(Prop("Rock", 0.16f, 0.08f), false).GetComponent<PlatformProp>() };
 
         var sewers = Sheet("Sewers");
         Platform = BuildPlatform(sewers);
@@ -104,7 +104,7 @@ public static class LevelContent
 
     static GameObject BuildEnemy(GameObject angel, GameObject devil, GameObject tag)
     {
-        var e = PlatformProp(Character("Enemy", 0.24f, 0.32f, new Vector2(-3, -8), new Vector2(3, 8), new Vector2(0.2f, 0)), true, false);
+        var e = PlatformProp(Character("Enemy", 0.24f, 0.32f, new Vector2(-3, -8), new Vector2(3, 8), new Vector2(0.2f, 0)), false);
         // Raised like the other props, so that an enemy reused from the pool, still falling from
         // its death, lands on its tile instead of sinking through it.
         e.GetComponent<BoxCollider2D>().offset = e.transform.Find("Sprite").localPosition = new Vector2(0, 0.22f);
@@ -127,7 +127,7 @@ public static class LevelContent
 
     static GameObject BuildBarrel()
     {
-        var b = PlatformProp(Prop("Barrel", 0.24f, 0.28f), true, false);
+        var b = PlatformProp(Prop("Barrel", 0.24f, 0.28f), false);
         Box(b, 0.24f, 0.28f, false, 0.2f);
         b.AddComponent<AudioSource>();
         var breaker = Child("Breaker", b.transform);
@@ -220,10 +220,10 @@ public static class LevelContent
         return b;
     }
 
-    static GameObject PlatformProp(GameObject g, bool attachToPlatform, bool isObstacle)
+    static GameObject PlatformProp(GameObject g, bool isObstacle)
     {
         var p = g.AddComponent<PlatformProp>();
-        p.attachToPlatform = attachToPlatform;
+        p.attachToPlatform = true;
         p.isObstacle = isObstacle;
         return g;
     }

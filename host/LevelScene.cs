@@ -165,7 +165,7 @@ public static class LevelScene
         edit.enabled = false;
         edit.canvasGroup = edit.gameObject.AddComponent<CanvasGroup>();
         edit.blocker = Content.Img(edit.transform, "Blocker", 1080, 1920);
-        edit.alphaSlider = Content.Slide(edit.blocker.transform, "Alpha", 0, 300);
+        edit.alphaSlider = Content.Slide(edit.blocker.transform, "Alpha", 300);
         Content.Btn(edit.blocker.transform, "SaveButton", "SAVE", edit, "Save", null, -200, 150);
         Content.Btn(edit.blocker.transform, "CancelButton", "CANCEL", edit, "Cancel", null, 200, 150);
         edit.blocker.gameObject.SetActive(false);

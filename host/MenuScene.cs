@@ -51,6 +51,6 @@ public static class MenuScene
         badge.badgeImg = Content.Img(badge.transform, "Badge", 100, 100, -200);
         badge.rankTitle = Content.Label(badge.transform, "RankTitle", "", 0, 30);
         badge.rankLvl = Content.Label(badge.transform, "RankLevel", "", 200, 30);
-        badge.rankPercent = Content.Slide(badge.transform, "RankProgress", 0, -40);
+        badge.rankPercent = Content.Slide(badge.transform, "RankProgress", -40);
     }
 }

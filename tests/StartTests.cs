@@ -1,4 +1,3 @@
-using System.Linq;
 using LORRITRO.CFG;
 using UnityEngine;
 using Xunit;

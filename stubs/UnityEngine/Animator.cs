@@ -1,13 +1,11 @@
-// Part of the Unity engine stand-in: an Animator that keeps what it was told (no animation is played).
+// Part of the Unity engine stand-in: an Animator that keeps the last state it was told to play (no animation is played).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
         public float speed = 1;
-        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         /// <summary>Stand-in member: the last state passed to Play.</summary>
         [field: NonSerialized] public string state { get; private set; }
@@ -21,13 +19,10 @@ namespace UnityEngine
             stateTime = normalizedTime;
         }
 
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public void SetTrigger(string name) => parameters[name] = true;
-
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? (float)v : 0;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
+        // Nothing reads the parameters back, so setting one has no effect.
+        public void SetBool(string name, bool value) { }
+        public void SetFloat(string name, float value) { }
+        public void SetInteger(string name, int value) { }
+        public void SetTrigger(string name) { }
     }
 }

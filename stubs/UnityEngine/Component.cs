@@ -24,16 +24,16 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessageUpwards(string methodName, object value)
         {
-            m_GameObject.SendMessageUpwards(methodName, value, options);
+            m_GameObject.SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, options); }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName)
         {
-            m_GameObject.BroadcastMessage(methodName, value, options);
+            m_GameObject.BroadcastMessage(methodName);
         }
     }
 

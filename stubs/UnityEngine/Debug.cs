@@ -85,7 +85,7 @@ namespace UnityEngine
 
         public static void Log(object message, Object context = null) { unityLogger.Log(LogType.Log, message, context); }
 
-        public static void LogWarning(object message, Object context = null) { unityLogger.Log(LogType.Warning, message, context); }
+        public static void LogWarning(object message) { unityLogger.Log(LogType.Warning, message, null); }
 
         public static void LogError(object message, Object context = null) { unityLogger.Log(LogType.Error, message, context); }
 

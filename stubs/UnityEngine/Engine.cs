@@ -8,7 +8,6 @@
 // - AssetBundle.Find(string name): loads the registered bundle of that name (null if none).
 // - Lifecycle.FindMessage(type, name, arg) / Lifecycle.Invoke(method, target, args): message calls.
 // - GameObject.MakePrefab() (public, for the host): a root object kept out of every scene.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.SceneManagement;

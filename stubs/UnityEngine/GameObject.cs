@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -189,7 +188,7 @@ namespace UnityEngine
             Deliver(new[] { this }, methodName, value, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             var targets = new List<GameObject>();
             for (var t = transform; t != null; t = t.parent)
@@ -202,9 +201,9 @@ namespace UnityEngine
             SendMessageUpwards(methodName, null, options);
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName)
         {
-            Deliver(transform.Hierarchy().Select(t => t.gameObject).ToList(), methodName, value, options);
+            Deliver(transform.Hierarchy().Select(t => t.gameObject).ToList(), methodName, null, SendMessageOptions.RequireReceiver);
         }
 
         /// <summary>Calls the method (public or not, no parameter or one taking the value) on every

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: UnityEngine.Input, fed by the host (keys, axes, mouse, touches, tilt), KeyCode, Touch.
+// Part of the Unity engine stand-in: UnityEngine.Input, fed by the host (keys, axes, mouse, tilt; no touches), KeyCode, Touch.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,7 +13,7 @@ namespace UnityEngine
 
         public static Vector3 acceleration { get; private set; }
 
-        public static Touch[] touches { get; private set; } = new Touch[0];
+        public static Touch[] touches { get; } = new Touch[0];
 
         /// <summary>Host hook: a key held or released; down/up show for the next frame.</summary>
         public static void SetKey(KeyCode key, bool isHeld)
@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 
-        public static void SetTouches(params Touch[] current) { touches = current; }
-
         public static Touch GetTouch(int index) { return touches[index]; }
 
         public static void SetAcceleration(Vector3 value) { acceleration = value; }
@@ -69,35 +67,29 @@ namespace UnityEngine
             held.Clear();
             buttons.Clear();
             axes.Clear();
-            touches = new Touch[0];
             mousePosition = acceleration = Vector3.zero;
         }
     }
 
     public struct Touch
     {
-        public Vector2 position { get; set; }
+        public Vector2 position { get; }
 
-        public TouchPhase phase { get; set; }
+        public TouchPhase phase { get; }
     }
 
     public enum TouchPhase
     {
         Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
+        Ended = 3
     }
 
     public enum KeyCode
     {
-        None = 0,
         Backspace = 8,
         Escape = 27,
         Space = 32,
         D = 100,
-        F = 102,
         R = 114,
         F1 = 282
     }

@@ -48,16 +48,6 @@ namespace UnityEngine
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        /// <summary>The world-space box of the collider; rotation is ignored.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                var s = Shape;
-                return new Bounds(new Vector3(s.center.x, s.center.y, transform.position.z), s.half * 2);
-            }
-        }
-
         internal Vector2 WorldCenter
         {
             get
@@ -120,10 +110,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -167,7 +153,7 @@ namespace UnityEngine
                 if (t >= 0 && t <= best)
                 {
                     best = t;
-                    hit = new RaycastHit2D { collider = c, point = origin + dir * t, distance = t };
+                    hit = new RaycastHit2D { collider = c };
                 }
             }
             return hit;

@@ -42,10 +42,7 @@ namespace UnityEngine.SceneManagement
                 return;
             var operation = pendingOperation;
             if (operation != null && !operation.allowSceneActivation)
-            {
-                operation.progress = 0.9f;
                 return;
-            }
             int index = pending.Value;
             pending = null;
             pendingOperation = null;
@@ -55,10 +52,7 @@ namespace UnityEngine.SceneManagement
             active = new Scene { buildIndex = index };
             sceneBuilder?.Invoke(index);
             if (operation != null)
-            {
-                operation.progress = 1f;
                 operation.isDone = true;
-            }
         }
 
         internal static void Clear()

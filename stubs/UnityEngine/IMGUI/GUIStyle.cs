@@ -3,23 +3,12 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        MiddleCenter = 4
     }
 
     public enum FontStyle
     {
-        Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
+        Bold = 1
     }
 
     public enum FocusType
@@ -80,12 +69,10 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text;
-        public string tooltip;
 
         public GUIContent(string text, string tooltip)
         {
             this.text = text;
-            this.tooltip = tooltip;
         }
     }
 

@@ -8,8 +8,6 @@ namespace UnityEngine.EventSystems
 {
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
         PointerDown = 2,
         PointerUp = 3,
         PointerClick = 4,
@@ -55,7 +53,7 @@ namespace UnityEngine.EventSystems
             if (type == EventTriggerType.PointerClick)
             {
                 foreach (var button in target.GetComponents<Button>())
-                    button.OnPointerClick(data);
+                    button.OnPointerClick();
             }
         }
     }
@@ -115,14 +113,5 @@ namespace UnityEngine.EventSystems
                     entry.callback.Invoke(data);
             }
         }
-
-        public void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-        public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
-        public void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-        public void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-        public void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-        public void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
-        public void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
-        public void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
     }
 }

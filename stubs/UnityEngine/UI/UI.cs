@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.UI: the components' values and events, without rendering or layout.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -43,7 +42,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
         /// <summary>A click reaches onClick only while the button is active, enabled and interactable.</summary>
-        public void OnPointerClick(PointerEventData eventData)
+        internal void OnPointerClick()
         {
             if (isActiveAndEnabled && interactable)
                 onClick.Invoke();

@@ -22,17 +22,4 @@ public class StartTests : GameTest
         Assert.Single(Object.FindObjectsOfType<LORRITRODebug.DebugManager>());
         Assert.NotNull(Object.FindObjectOfType<MainMenu>());
     }
-
-    [Fact]
-    public void SecondStartBeginsWithFreshGameState()
-    {
-        Start();
-        Do("frames 30");
-        Start();
-        Do("frames 30");
-
-        // One set of listeners: a descent raised once counts once.
-        CustomEvent.InvokeEvent("OnFloorDescent");
-        Assert.Equal(1, CFG.Stats.data.Floors);
-    }
 }

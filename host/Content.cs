@@ -1,7 +1,6 @@
 // The Unity project's Assets folder in its plainest working form: assets and prefabs built in code
 // with blank art, registered with the engine stand-in's Resources and AssetBundle registries.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -44,7 +43,7 @@ public static partial class Content
             var handler = new UnityEvent();
             if (ev[1] != null)
                 handler.AddPersistentListener(Variables[ev[1]], "Add", 1f);
-            typeof(CustomEvent).GetField("_event", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, handler);
+            LevelContent.Field(e, "_event", handler);
             Events[ev[0]] = e;
         }
         AssetBundle.Register("events", new List<CustomEvent>(Events.Values).ToArray());
@@ -152,9 +151,7 @@ public static partial class Content
     static GameObject Companion(string name, string variable, float value)
     {
         var c = Prefab(name);
-        var sprite = new GameObject("Sprite");
-        sprite.transform.SetParent(c.transform, false);
-        sprite.AddComponent<SpriteRenderer>().sprite = BlankSprite(name);
+        LevelContent.Child("Sprite", c.transform).AddComponent<SpriteRenderer>().sprite = BlankSprite(name);
         if (variable != null)
         {
             var req = c.AddComponent<VariableRequirement>();
@@ -186,9 +183,7 @@ public static partial class Content
 
     public static Sprite BlankSprite(string name)
     {
-        var s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        s.name = name;
-        return s;
+        return LevelContent.Art(name, 4, 4);
     }
 
     public static AudioClip Clip(string name)
@@ -197,11 +192,20 @@ public static partial class Content
     }
 
     /// <summary>A prefab: an object kept out of every scene, copied by Instantiate.</summary>
-    public static GameObject Prefab(string name, bool ui = false)
+    public static GameObject Prefab(string name)
     {
-        var g = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        var g = new GameObject(name);
         g.MakePrefab();
         return g;
+    }
+
+    /// <summary>A UI prefab with a RectTransform of the given size.</summary>
+    public static RectTransform UiPrefab(string name, float w = 100, float h = 100)
+    {
+        var rt = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
+        rt.gameObject.MakePrefab();
+        rt.sizeDelta = new Vector2(w, h);
+        return rt;
     }
 
     /// <summary>A UI object with a RectTransform of the given size at the given local position.</summary>

@@ -24,7 +24,7 @@ public static partial class Content
         Btn(quit.transform, "QuitButton", "QUIT", quit, "QuitApplication", null, -200, -200);
         Btn(quit.transform, "CancelButton", "CANCEL", quit, "Cancel", null, 200, -200);
 
-        var ach = Prefab("AchievementPopup", true);
+        var ach = UiPrefab("AchievementPopup").gameObject;
         var mp = Ui("Medal", ach.transform, 600, 200).gameObject.AddComponent<MedalPopup>();
         mp.icon = Img(mp.transform, "Icon", 100, 100, -220);
         mp.titleTxt = Label(mp.transform, "Title", "", 50, 40);
@@ -50,8 +50,7 @@ public static partial class Content
     /// <summary>Popup root (Animator) > "Window" (ModalWindow) > "Title", "PageLoader", buttons.</summary>
     static GameObject Popup(string name, string title, bool homeButton = false, bool okButton = true)
     {
-        var root = Prefab(name, true);
-        ((RectTransform)root.transform).sizeDelta = new Vector2(1080, 1920);
+        var root = UiPrefab(name, 1080, 1920).gameObject;
         root.AddComponent<Animator>();
         var win = Ui("Window", root.transform, 900, 1400);
         var w = win.gameObject.AddComponent<ModalWindow>();
@@ -68,8 +67,7 @@ public static partial class Content
     /// <summary>A page prefab, or a page inside a prefab when parent is given.</summary>
     static T Page<T>(Transform parent, string name, string title) where T : ModalPage
     {
-        var rt = parent == null ? (RectTransform)Prefab(name, true).transform : Ui(name, parent);
-        rt.sizeDelta = new Vector2(800, 1100);
+        var rt = parent == null ? UiPrefab(name, 800, 1100) : Ui(name, parent, 800, 1100);
         var p = rt.gameObject.AddComponent<T>();
         p.title = title;
         return p;
@@ -155,8 +153,7 @@ public static partial class Content
         Label(bottom, "defaultPanel", "Sign in to see your friends' scores.");
         LoginButton(p.transform, p, "TryGetScores", -340);
 
-        var card = Prefab("ScoreCard", true);
-        ((RectTransform)card.transform).sizeDelta = new Vector2(760, 100);
+        var card = UiPrefab("ScoreCard", 760, 100).gameObject;
         var sc = card.AddComponent<ScoreCard>();
         sc.rankImg = Img(card.transform, "RankImg", 80, 80, -330);
         sc.avatarImg = Img(card.transform, "Avatar", 80, 80, -240);
@@ -179,8 +176,7 @@ public static partial class Content
         badge.rankLvl = Label(badge.transform, "RankLevel", "", 250, 30);
         badge.rankPercent = Slide(badge.transform, "RankProgress", -40);
 
-        var medal = (RectTransform)Prefab("MedalItem", true).transform;
-        medal.sizeDelta = new Vector2(760, 100);
+        var medal = UiPrefab("MedalItem", 760, 100);
         Img(medal, "medalIconImg", 80, 80, -330);
         Label(medal, "medalTitleTxt", "", -50, 20);
         Label(medal, "medalDescTxt", "", -50, -20);
@@ -188,8 +184,7 @@ public static partial class Content
         p.medalPrefab = medal;
         p.medalContentPanel = Ui("Medals", p.transform, 760, 500, 0, 100);
 
-        var icon = Prefab("CompanionIcon", true);
-        ((RectTransform)icon.transform).sizeDelta = new Vector2(180, 240);
+        var icon = UiPrefab("CompanionIcon", 180, 240).gameObject;
         var ci = icon.AddComponent<CompanionIcon>();
         ci.bgImage = icon.AddComponent<Image>();
         ci.previewImg = Img(icon.transform, "Preview", 140, 140, 0, 40);
@@ -229,8 +224,8 @@ public static partial class Content
             p.tutAnimations[i].SetActive(false);
         }
         p.selector = Img(p.transform, "Selector", 20, 60).gameObject;
-        typeof(PausePage).GetField("selectColor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(p, Color.yellow);
-        typeof(PausePage).GetField("unSelectColor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(p, Color.white);
+        LevelContent.Field(p, "selectColor", Color.yellow);
+        LevelContent.Field(p, "unSelectColor", Color.white);
 
         p.settings = Cfg.settings;
         p.mixer = Mixer;
@@ -265,8 +260,7 @@ public static partial class Content
         p.newBest = Label(p.transform, "NewBest", "NEW BEST!", -200, 60).transform as RectTransform;
         p.newRank = Label(p.transform, "NewRank", "RANK UP!", 200, 60).transform as RectTransform;
         p.medalContainer = Ui("Medals", p.transform, 760, 100, 0, -50);
-        p.medalPrefab = (RectTransform)Prefab("MedalSlot", true).transform;
-        p.medalPrefab.sizeDelta = new Vector2(60, 60);
+        p.medalPrefab = UiPrefab("MedalSlot", 60, 60);
         p.medalPrefab.gameObject.AddComponent<Image>();
         p.moreScoresBtn = Btn(p.transform, "MoreStatsButton", "MORE STATS", p, "ChangePage", pm.moreStatsPage, 0, -200);
         var ad = Btn(p.transform, "AdButton", "WATCH AD TO CONTINUE", null, null, null, 0, -350).gameObject.AddComponent<ShowAdButton>();

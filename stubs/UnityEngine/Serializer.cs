@@ -40,9 +40,14 @@ namespace UnityEngine
         {
             if (t.IsArray)
                 return t.GetArrayRank() == 1 && IsElement(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (IsList(t))
                 return IsElement(t.GetGenericArguments()[0]);
             return IsElement(t);
+        }
+
+        internal static bool IsList(Type t)
+        {
+            return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         }
 
         static bool IsElement(Type t)
@@ -58,7 +63,7 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System")
                 && t != typeof(object) && !t.IsAbstract && !t.IsPrimitive && !t.IsEnum
                 && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !t.IsGenericTypeDefinition
-                && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
+                && !IsList(t);
         }
 
         /// <summary>A new instance by the parameterless constructor, or, for a class without one,
@@ -97,7 +102,7 @@ namespace UnityEngine
                 return "";
             if (t.IsArray)
                 return Array.CreateInstance(t.GetElementType(), 0);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || IsPlainSerializable(t) && !t.IsValueType)
+            if (IsList(t) || IsPlainSerializable(t) && !t.IsValueType)
                 return New(t);
             return null;
         }
@@ -184,7 +189,7 @@ namespace UnityEngine
                     copy.SetValue(Copy(array.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (IsList(type))
             {
                 var copy = (IList)Activator.CreateInstance(type);
                 foreach (var item in (IList)value)

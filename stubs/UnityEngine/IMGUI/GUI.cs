@@ -1,5 +1,6 @@
 // Stand-in for IMGUI (GUI, GUILayout, GUILayoutUtility, GUIUtility): controls record their labels and answer what the host queued.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -70,7 +71,7 @@ namespace UnityEngine
 
         internal static string Text(string text)
         {
-            string before = drawn.Count > 0 ? drawn[drawn.Count - 1] : null;
+            string before = drawn.LastOrDefault();
             int i = texts.FindIndex(t => t.label == before || t.label == text);
             if (i >= 0)
             {
@@ -83,7 +84,7 @@ namespace UnityEngine
 
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
         {
-            string before = drawn.Count > 0 ? drawn[drawn.Count - 1] : null;
+            string before = drawn.LastOrDefault();
             int i = sliders.FindIndex(s => s.label == before);
             if (i >= 0)
             {

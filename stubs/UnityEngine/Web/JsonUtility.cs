@@ -75,7 +75,7 @@ namespace UnityEngine
                     array.SetValue(Read(item, type.GetElementType()), i++);
                 return array;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serializer.IsList(type))
             {
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var item in e.EnumerateArray())
@@ -104,7 +104,7 @@ namespace UnityEngine
                 w.WriteNumberValue(f);
             else if (type.IsEnum || type.IsPrimitive)
                 w.WriteNumberValue(Convert.ToDouble(value));
-            else if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            else if (type.IsArray || Serializer.IsList(type))
             {
                 var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 w.WriteStartArray();

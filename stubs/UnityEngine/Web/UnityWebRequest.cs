@@ -82,20 +82,20 @@ namespace UnityEngine.Networking
         /// has it. The coroutine waiting on the operation resumes at its next poll.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation();
             if (downloadHandler is DownloadHandlerAssetBundle bundleHandler)
             {
                 bundleHandler.assetBundle = AssetBundle.Find(Path.GetFileName(url.Split('?')[0]));
                 Answer(bundleHandler.assetBundle == null ? 404 : 200, null);
-                op.isDone = true;
-                return op;
             }
-            if (url.StartsWith("data:"))
-            {
+            else if (url.StartsWith("data:"))
                 Answer(200, Convert.FromBase64String(url.Substring(url.IndexOf(",") + 1)));
-                op.isDone = true;
-                return op;
-            }
+            else
+                Fetch();
+            return new UnityWebRequestAsyncOperation { isDone = true };
+        }
+
+        void Fetch()
+        {
             var request = new HttpRequestMessage(new HttpMethod(method), MapHost(url));
             if (form != null)
                 request.Content = new ByteArrayContent(form) { Headers = { { "Content-Type", "application/x-www-form-urlencoded" } } };
@@ -109,8 +109,6 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e.GetBaseException().Message;
             }
-            op.isDone = true;
-            return op;
         }
 
         void Answer(int code, byte[] body)

@@ -60,7 +60,9 @@ public static class HostApp
             .GetValue(PopupManager.inst);
         s.AppendLine("popup " + (tracked != null ? tracked.name : "-") + "  pages "
             + string.Join(", ", Object.FindObjectsOfType<ModalPage>().Select(p => p.name)));
-        foreach (var t in Object.FindObjectsOfType<Text>())
+        // In the order the screen lays them out: parent before child, siblings by index.
+        foreach (var t in Object.FindObjectsOfType<Text>().Select(t => t.transform.root).Distinct()
+            .SelectMany(r => r.GetComponentsInChildren<Text>()))
             s.AppendLine("  " + (t.name == "Text" ? t.transform.parent.name + "/" : "") + t.name + ": " + t.text.Replace("\n", " / "));
         var set = GameSaveData.inst;
         s.AppendLine("settings SFX " + set.SFX_VOLUME + " MUSIC " + set.MUSIC_VOLUME + " SENSITIVITY " + set.INPUT_SENSITIVITY

@@ -67,6 +67,8 @@ public static class LevelScene
         fire.gameObject.AddComponent<SpriteRenderer>().sprite = LevelContent.Art("FireWall", 600, 400);
 
         var abilities = Root<AbilityManager>("AbilityManager");
+        // The eight abilities OnPowerupUsed knows.
+        abilities.MaxPowerups = 8;
         var companion = Root<Companion>("Companion");
         companion.transform.position = PlayerStart + new Vector3(1, 1);
         companion.LoadFromBundle = true;

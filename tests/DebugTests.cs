@@ -49,7 +49,7 @@ public class DebugTests : GameTest
         Analytics.events.Clear();
         for (int i = 0; i < AbilityManager.inst.MaxPowerups; i++)
             Do("gui " + i, "frames 30");
-        Assert.Equal(new[] { "Drill", "Boots", "Freeze", "BulletTime", "SpeedUp", "Clear", "Pod" },
+        Assert.Equal(new[] { "Drill", "Boots", "Freeze", "BulletTime", "SpeedUp", "Clear", "Pod", "Nades" },
             Analytics.events.Select(e => (string)e.data["ability_name"]));
 
         // Particles act on those alive when the panel opens.

@@ -84,25 +84,26 @@ public class SocialTests : GameTest
     {
         StartAsAnn();
         Highscores.inst.PostScore("1002", 5);
+        Highscores.inst.PostScore("1003", 55);
         Highscores.inst.PostScore("1004", 9);
         Do("frames 2", "tap SCORES", "frames 2", "tap LoginButton", "frames 2");
 
-        // The login button's onPostLogin loads the friends' scores: a card for Bob, not for 1004.
+        // The login button's onPostLogin loads the friends' scores: cards for Bob and Cy, best on
+        // top, none for 1004.
         Assert.False(Find("HighscoresPage(Clone)").transform.Find("BottomPanel/defaultPanel").gameObject.activeSelf);
-        var card = Object.FindObjectsOfType<ScoreCard>().Single();
-        Assert.Equal("Bob", card.nameText.text);
-        Assert.Equal("5", card.scoreText.text);
-        Assert.Equal(1.28f, card.avatarImg.sprite.bounds.size.x, 3);
+        var cards = Find("HighscoresPage(Clone)").GetComponentsInChildren<ScoreCard>();
+        Assert.Equal(new[] { "Cy 55", "Bob 5" }, cards.Select(c => c.nameText.text + " " + c.scoreText.text));
+        Assert.Equal(1.28f, cards[1].avatarImg.sprite.bounds.size.x, 3);
 
         Highscores.SendScore(3);
         Do("frames 2", "menu Highscores|Fetch Scores", "frames 2");
-        Assert.Equal(new[] { "1001", "1002", "1004" }, Users());
+        Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, Users());
         Do("menu Highscores|Delete Score", "frames 2", "menu Highscores|Fetch Scores", "frames 2");
-        Assert.Equal(new[] { "1002", "1004" }, Users());
+        Assert.Equal(new[] { "1002", "1003", "1004" }, Users());
 
         Do("scene 2", "frames 2");
         var ghosts = Object.FindObjectsOfType<PlayerGhost>().OrderBy(g => g.label.text).ToArray();
-        Assert.Equal(new[] { "1002", "1004" }, ghosts.Select(g => g.label.text));
+        Assert.Equal(new[] { "1002", "1003", "1004" }, ghosts.Select(g => g.label.text));
         Assert.Equal(-5 * GameManager.inst.descentHeight, ghosts[0].transform.position.y);
     }
 

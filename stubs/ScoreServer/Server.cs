@@ -97,12 +97,12 @@ namespace ScoreServer
             ctx.Response.Close();
         }
 
-        // The scores of the given users, best first.
+        // The page of best scores that offset and count ask for, listed lowest first.
         object ScoresResult(IEnumerable<string> users, int offset, int count)
         {
             var list = users.Distinct().Where(scores.ContainsKey)
                 .Select(u => new { user_id = u, score = scores[u] })
-                .OrderByDescending(s => s.score).Skip(offset).Take(count).ToArray();
+                .OrderByDescending(s => s.score).Skip(offset).Take(count).Reverse().ToArray();
             return new { error = -1, error_message = string.Empty, scores = list };
         }
     }

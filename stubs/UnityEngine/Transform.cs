@@ -41,7 +41,7 @@ namespace UnityEngine
 
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 
-        internal Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+        public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 
         public int childCount { get { return children.Count; } }
 

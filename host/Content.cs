@@ -103,10 +103,9 @@ public static partial class Content
 
         var ranks = Asset<Ranks>("Ranks");
         string[] names = { "Recruit", "Private", "Corporal", "Sergeant", "Lieutenant", "Captain" };
-        int[] levels = { 0, 1, 3, 5, 8, 12 };
         for (int i = 0; i < names.Length; i++)
             ranks.ranks.Add(new Ranks.RankData {
-                name = names[i], level = levels[i], badge = BlankSprite(names[i] + "Badge"),
+                name = names[i], level = i, badge = BlankSprite(names[i] + "Badge"),
                 companion = Companions[i % Companions.Count] });
         // 1000 exp for the first level, 250 more for each level after it.
         ranks.experienceCurve = AnimationCurve.Linear(0, 1000, 20, 6000);

@@ -189,19 +189,18 @@ public class GOMainPage : ModalPage
 
                 float tempExp = Mathf.Lerp(0, expEarned, (t / duration));
                 txtExp.text = string.Format(expFormat, (int)tempExp);
-                expSlider.value = GameManager.inst.Ranks.ExpProgress;
 
                 if (!stopTally)
                 {
-                    // Each frame gives expEarned/duration*deltaTime, truncated to an int. With 100
-                    // exp over 1.5 s at 60 fps that is (int)1.11 = 1 per frame. expGiven tracks
-                    // the total to guard against giving it twice.
-                    GameManager.inst.expGiven += (int)(expEarned / duration * Time.deltaTime);
-                    if (GameManager.inst.expGiven < expEarned)
+                    // The rank receives the exp shown so far, less what it was given before.
+                    // expGiven tracks the total to guard against giving it twice.
+                    if ((int)tempExp > GameManager.inst.expGiven)
                     {
-                        GameManager.inst.Ranks.GiveExp((int)(expEarned / duration * Time.deltaTime));
+                        GameManager.inst.Ranks.GiveExp((int)tempExp - GameManager.inst.expGiven);
+                        GameManager.inst.expGiven = (int)tempExp;
                     }
                 }
+                expSlider.value = GameManager.inst.Ranks.ExpProgress;
 
                 if (t >= nextSoundTime)
                 {

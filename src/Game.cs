@@ -57,6 +57,9 @@ public class Game : MonoBehaviour {
 
         MedalData.Init();
 
+        // The save is read once, into the bundle's CFG, ranks and medals.
+        GameSaveData.inst.Load();
+
         CustomEvent.LoadEvents();
 
         StageSpawner.LoadBiomes();

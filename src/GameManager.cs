@@ -81,8 +81,6 @@ public class GameManager : MonoBehaviour
 
         myStats = Stats.GetNewStats(myStats);
 
-        settings.Load();
-
         OnLevelStart();
     }
 

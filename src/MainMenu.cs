@@ -31,6 +31,11 @@ public class MainMenu : MonoBehaviour
         Time.timeScale = 1;
     }
 
+    void OnApplicationQuit()
+    {
+        GameSaveData.inst.Save();
+    }
+
     IEnumerator StartMusic()
     {
         GameObject music = GameObject.FindGameObjectWithTag("music");

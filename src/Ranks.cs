@@ -192,7 +192,8 @@ public class Ranks : ScriptableObject
 
 
     /// <summary>
-    /// Level is set equal to the saved rank, and nextLevel is not recomputed here.
+    /// Level is set equal to the saved rank, and nextLevel is rebuilt from the curve as GiveExp
+    /// builds it up to that level.
     /// </summary>
     internal void Load(int exp, int rank)
     {
@@ -200,6 +201,8 @@ public class Ranks : ScriptableObject
         level = rank;
         this.rank = rank;
 
-        
+        nextLevel = 0;
+        for (int lv = 0; lv <= level; lv++)
+            nextLevel += GetLvExp(lv);
     }
 }

@@ -103,7 +103,14 @@ public class MenuTests : GameTest
         Assert.Equal(0, GameSaveData.inst.MUSIC_VOLUME);
         Assert.Equal(-80, Db("MusicVolume"));
 
-        Do("scene 2", "frames 5", "tap PauseButton", "frames 3",
+        // Saved on quitting from the menu and read at the next start; a change in the menu is kept
+        // on entering the level.
+        Do("quit");
+        Start();
+        Do("frames 60", "tap OKButton", "wait 1.2", "tap SettingsButton", "frames 3", "slider SFX 0.75", "scene 2", "frames 5");
+        Assert.Equal((0f, 0.75f), (GameSaveData.inst.MUSIC_VOLUME, GameSaveData.inst.SFX_VOLUME));
+
+        Do("tap PauseButton", "frames 3",
             "slider Music 0.5", "slider SFX 0.25", "slider Sensitivity 0.25", "tap ControlMode");
         Assert.Equal(0.5f, GameSaveData.inst.MUSIC_VOLUME);
         Assert.Equal(-40, Db("MusicVolume"));

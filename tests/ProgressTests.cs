@@ -51,7 +51,7 @@ public class ProgressTests : GameTest
         Assert.Equal(10, score);
         Assert.Equal(score.ToString(), Text("GameOverPage(Clone)/Score"));
         Assert.Equal("+" + exp + " EXP", Text("Exp"));
-        Assert.InRange(given, 1, exp);
+        Assert.Equal(exp, given);
         Assert.True(Commands.Find("NewBest").activeSelf);
         Assert.Equal(score, CFG.Stats.MaxFloor);
         Assert.NotNull(Object.FindObjectOfType<ShareScorePage>());
@@ -73,9 +73,13 @@ public class ProgressTests : GameTest
         Assert.False(GameManager.GameOver);
         Assert.Equal(0, FadeToWhite.Instance.GetComponent<Image>().color.a);
 
-        // The second game over of the round gives no more than the round earned.
-        Burn();
-        Assert.InRange(CFG.Rank.Exp, given, CFG.Stats.ExpSum);
+        // The next game over gives only what was earned since, all of it when a tap skips the tally.
+        Descend(15);
+        Object.FindObjectOfType<FireWall>().transform.position = GameManager.player.transform.position;
+        Do("wait 2.6");
+        Assert.InRange(CFG.Rank.Exp, given + 1, CFG.Stats.ExpSum - 1);
+        Do("click");
+        Assert.Equal(CFG.Stats.ExpSum, CFG.Rank.Exp);
     }
 
     [Fact]
@@ -119,9 +123,10 @@ public class ProgressTests : GameTest
         Assert.Equal("comp2", GameManager.Settings.selectedCompanion);
         int exp = CFG.Rank.Exp;
 
-        Start(2);
-        Do("frames 5", "scene 0", "frames 2");
-        Assert.Equal((1, 1, exp, 10), (CFG.Rank.Level, CFG.Rank.RankID, CFG.Rank.Exp, CFG.Stats.MaxFloor));
+        // The menu shows it before any level starts.
+        Start();
+        Do("frames 2");
+        Assert.Equal((1, 1, exp, 2250, 10), (CFG.Rank.Level, CFG.Rank.RankID, CFG.Rank.Exp, CFG.Rank.NextLevel, CFG.Stats.MaxFloor));
         Assert.Equal("Private", Text("RankTitle"));
     }
 
@@ -133,11 +138,9 @@ public class ProgressTests : GameTest
         Assert.False(ranks.GiveExp(999));
         Assert.True(ranks.GiveExp(1));
         Assert.Equal((1, "Private", 0, 2250), (ranks.Level, ranks.Rank.name, ranks.Exp, ranks.NextLevel));
-        // A surplus is dropped: one level only, and Corporal waits for level 3.
+        // A surplus is dropped: one level, and one rank, only.
         Assert.True(ranks.GiveExp(9000));
-        Assert.Equal((2, "Private", 0, 3750), (ranks.Level, ranks.Rank.name, ranks.Exp, ranks.NextLevel));
-        ranks.GiveExp(3750);
-        Assert.Equal((3, "Corporal"), (ranks.Level, ranks.Rank.name));
+        Assert.Equal((2, "Corporal", 0, 3750), (ranks.Level, ranks.Rank.name, ranks.Exp, ranks.NextLevel));
     }
 
     [Fact]
@@ -156,15 +159,18 @@ public class ProgressTests : GameTest
         CFG.Bundle_Hash = "h1";
         s.Save();
 
+        // The start reads the save.
         Start();
-        GameSaveData.inst.Load();
         Assert.Equal((0.25f, ControlMode.Swipe, "comp3"), (GameSaveData.inst.SFX_VOLUME, GameSaveData.inst.INPUT_MODE, GameSaveData.inst.selectedCompanion));
         Assert.Equal((40, 1, 33), (CFG.Rank.Exp, CFG.Rank.RankID, CFG.Stats.MaxFloor));
         Assert.True(Medal("Boom").unlocked);
         Assert.Equal(("1001", "h1"), (Highscores.inst.GetUserID(), CFG.Bundle_Hash));
 
         // A release version keeps only the settings of another version's save.
+        string save = Path.Combine(dataPath, "savedata.dat");
+        File.Move(save, save + ".old");
         Start();
+        File.Move(save + ".old", save);
         CFG.Instance.versionNumber = "1.0r";
         GameSaveData.inst.Load();
         Assert.Equal((0.25f, ControlMode.Swipe, "comp1"), (GameSaveData.inst.SFX_VOLUME, GameSaveData.inst.INPUT_MODE, GameSaveData.inst.selectedCompanion));
@@ -173,7 +179,7 @@ public class ProgressTests : GameTest
         Assert.False(GameSaveData.BetaVersion);
 
         // The save file may hold only the game's types and plain data.
-        using (var file = File.Create(Path.Combine(dataPath, "savedata.dat")))
+        using (var file = File.Create(save))
             new BinaryFormatter().Serialize(file, new System.Version(1, 0));
         Assert.Throws<SerializationException>(() => GameSaveData.inst.Load());
     }
@@ -203,6 +209,8 @@ public class ProgressTests : GameTest
     {
         Start(2);
         Do("frames 60");
+        // The last save is from before the medal.
+        GameSaveData.inst.Save();
         GameManager.OnEnemyKilled();
         GameManager.OnEnemyKilled();
         Assert.True(Medal("FirstBlood").unlocked);
@@ -210,11 +218,14 @@ public class ProgressTests : GameTest
         Assert.Single(Object.FindObjectsOfType<MedalPopup>());
         Assert.Equal("First Blood", Text("FullScreen/First Blood/Medal/Title"));
 
-        // Per-round counts start over with the level.
+        // Per-round counts start over with the level; a retry keeps the medal, with no second popup.
         GameManager.OnLongFall(5);
         Assert.Equal(1, Medal("Digger").vars[0].count);
         Do("scene 2", "frames 60");
+        GameManager.OnEnemyKilled();
         Assert.Equal(0, Medal("Digger").vars[0].count);
+        Assert.True(Medal("FirstBlood").unlocked);
+        Assert.Empty(Object.FindObjectsOfType<MedalPopup>());
         Burn();
 
         Start(2);

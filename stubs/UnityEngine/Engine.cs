@@ -28,7 +28,7 @@ namespace UnityEngine
         static bool quitSent;
 
         /// <summary>One frame: fixed steps (FixedUpdate, physics), a pending scene load, Start, Update,
-        /// coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destroys; then input flags clear
+        /// coroutines, Start of what they made, LateUpdate, OnGUI, end-of-frame coroutines, destroys; then input flags clear
         /// and time advances.</summary>
         public static void Frame()
         {
@@ -50,6 +50,8 @@ namespace UnityEngine
                     StartOnce(mb);
                 Send("Update");
                 Resume(false);
+                foreach (var mb in Live())
+                    StartOnce(mb);
                 Send("LateUpdate");
                 GUI.BeginFrame();
                 Send("OnGUI");

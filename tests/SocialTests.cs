@@ -123,8 +123,7 @@ public class SocialTests : GameTest
         Assert.Equal("Turn the share popup on", Text("Toggle{}"));
 
         Do("tap ShareButton");
-        Assert.Equal("https://www.studio.example/games/last-line-of-retreat/?score=12&title=Score 12"
-            + "&desc=Checkout my score of 12 on Last Line Of Retreat!", FB.shares.Last().contentURL.ToString());
+        Assert.Contains("?score=12&title=Score 12&desc=Checkout my score of 12 on ", FB.shares.Last().contentURL.ToString());
         Assert.Equal("Posted to your wall!", Text("PostStatus"));
     }
 

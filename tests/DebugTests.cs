@@ -156,6 +156,31 @@ public class DebugTests : GameTest
     }
 
     [Fact]
+    public void ConsoleShowsAnExceptionWhoseTextHasBraces()
+    {
+        Start();
+        Do("frames 30", "gui " + Version, "gui Console");
+        Debug.LogException(new System.Exception("bad {token}"));
+        Do("frames 1");
+        Assert.Contains(GUI.drawn, l => l.Contains("bad {token}"));
+    }
+
+    [Fact]
+    public void CfgNumberFieldsEmptiedOrPartialKeepTheirValue()
+    {
+        StartLevel();
+        float speed = CFG.PlayerCFG.speed;
+        int grace = CFG.FirewallCFG.graceFloors;
+        Do("gui " + Version, "gui CFG", "guitext " + speed.ToString("0.00") + "|", "guitext " + grace + "|-");
+        Assert.Equal(speed, CFG.PlayerCFG.speed);
+        Assert.Equal(grace, CFG.FirewallCFG.graceFloors);
+        Assert.Contains(" MinFallDist: ", GUI.drawn);
+        Assert.DoesNotContain("FormatException", Log);
+        Do("guitext " + grace + "|4");
+        Assert.Equal(4, CFG.FirewallCFG.graceFloors);
+    }
+
+    [Fact]
     public void OpeningCfgMarksACheaterWhoseScoreIsZeroedAtDeath()
     {
         StartLevel();

@@ -55,7 +55,7 @@ namespace LORRITRODebug
 
         public void LogException(Exception exception, UnityEngine.Object context)
         {
-            Log("Error: " + exception, context);
+            Log("{0}", context, "Error: " + exception);
 
             defaultLogger.LogException(exception, context);
         }

@@ -645,6 +645,7 @@ namespace LORRITRODebug
             GameManager.onNewGame += OnNewGame;
             pixel = new Texture2D(1, 1);
             pixel.SetPixel(0, 0, Color.white);
+            pixel.Apply();
         }
 
         void OnNewGame()
@@ -883,8 +884,10 @@ namespace LORRITRODebug
         static float DrawFloatField(string label, float value)
         {
             // The value round-trips through two-decimal text every event, so finer precision is
-            // lost. float.Parse throws on text that is not a number, such as an empty field.
-            float val = float.Parse(DrawTextField(label, String.Format("{0:0.00}", value)));
+            // lost. Text that is not a number, such as an emptied field, keeps the old value.
+            float val;
+            if (!float.TryParse(DrawTextField(label, String.Format("{0:0.00}", value)), out val))
+                val = value;
             Rect rect = GUILayoutUtility.GetLastRect();
             int id = GUIUtility.GetControlID(FocusType.Passive, rect);
 
@@ -914,7 +917,9 @@ namespace LORRITRODebug
 
         static int DrawIntField(string label, int value)
         {
-            float val = float.Parse(DrawTextField(label, value + string.Empty));
+            float val;
+            if (!float.TryParse(DrawTextField(label, value + string.Empty), out val))
+                val = value;
             Rect rect = GUILayoutUtility.GetLastRect();
             int id = GUIUtility.GetControlID(FocusType.Passive, rect);
 
@@ -976,15 +981,15 @@ namespace LORRITRODebug
         }
 
         /// <summary>
-        /// The stopwatch starts only when its elapsed time is 0. Otherwise Reset zeroes it and
-        /// leaves it stopped.
+        /// The stopwatch starts when its elapsed time is 0. Otherwise Restart zeroes it and
+        /// starts it again.
         /// </summary>
         public static void BeginCodeStopWatch()
         {
             if (stopWatch.ElapsedMilliseconds == 0)
                 stopWatch.Start();
             else
-                stopWatch.Reset();
+                stopWatch.Restart();
         }
 
         /// <summary>

@@ -67,6 +67,9 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
+
+        /// <summary>There is no graphics card to upload to.</summary>
+        public void Apply() { }
     }
 
     public enum RenderTextureFormat

@@ -156,9 +156,9 @@ public static class LevelScene
         touch.jumpButton = TouchButton(touch, "Jump", CFG.ControlsCFG.jump_pos, "OnJumpButtonDown", "OnJumpButtonUp");
         touch.fireButton = TouchButton(touch, "Fire", CFG.ControlsCFG.fire_pos, "OnFireButtonDown", "OnFireButtonUp");
         touch.abilityButton = TouchButton(touch, "Ability", CFG.ControlsCFG.ability_pos, "OnAbilityButtonDown", "OnAbilityButtonUp");
-        // The stick (moved by DragInputs) holds the base the controls hide, which holds the nub:
-        // the nub's EventTrigger (dragged) is the one DragInputs turns off while editing.
-        var stick = Content.Btn(touch.transform, "Stick", "STICK", null, null, null, CFG.ControlsCFG.stick_pos.x, CFG.ControlsCFG.stick_pos.y);
+        // The stick (moved by DragInputs, no button itself) holds the base the controls hide, which
+        // holds the nub: the nub's EventTrigger (dragged) and Button are what DragInputs turns off.
+        var stick = Content.Img(touch.transform, "Stick", 300, 80, CFG.ControlsCFG.stick_pos.x, CFG.ControlsCFG.stick_pos.y);
         var dpadBase = Content.Img(stick.transform, "DpadBase", 250, 250);
         touch.dpad = TouchButton(touch, "Dpad", Vector2.zero, null, "OnDpadDragRelease", dpadBase.transform);
         Trigger(touch.dpad, EventTriggerType.Drag, "OnDpadDrag", touch);

@@ -32,6 +32,7 @@ public class CustomEvent : ScriptableObject {
 		foreach (var e in loadedEvents)
 		{
 			e.InitEvent();
+			events[e.name] = e;
 			names += e.name + "\n";
 		}
 

@@ -88,8 +88,7 @@ public class DragInputs : MonoBehaviour
         stickEv = stickBtn.gameObject.AddComponent<EventTrigger>();
 
         alphaSlider.value = CFG.ControlsCFG.controlAlpha;
-        // One entry is shared by all four triggers. OnDrag moves whichever object is currently
-        // selected, not the trigger's owner.
+        // One entry is shared by all four triggers. OnDrag moves the object being dragged.
         EventTrigger.Entry drag = new EventTrigger.Entry
         {
             eventID = EventTriggerType.Drag,
@@ -175,12 +174,12 @@ public class DragInputs : MonoBehaviour
 
     void OnDrag(PointerEventData ev)
     {
-        if (ev.selectedObject != null)
+        if (ev.pointerDrag != null)
         {
-            Debug.Log("OnDrag",ev.selectedObject);
-            // move the current object    
-            ev.selectedObject.transform.Translate(ev.delta);
-            ClampTransform(ev.selectedObject.transform);
+            Debug.Log("OnDrag",ev.pointerDrag);
+            // move the dragged object    
+            ev.pointerDrag.transform.Translate(ev.delta);
+            ClampTransform(ev.pointerDrag.transform);
 
             //update positions
             firePos = fireBtn.localPosition;

@@ -232,9 +232,9 @@ public class GameSaveData : ScriptableObject {
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.OpenRead(path);
-            SaveData data = (SaveData)bf.Deserialize(file);
-            file.Close();
+            SaveData data;
+            using (FileStream file = File.OpenRead(path))
+                data = (SaveData)bf.Deserialize(file);
 
 
             // The settings fields are applied before the version check, so they survive even when

@@ -14,6 +14,7 @@ public class MainMenu : MonoBehaviour
     public RawImage avatarImage;
     public Text loginText;
     Texture defaultavi;
+    Coroutine loadLevel;
 
     // Use this for initialization
     void Start()
@@ -50,9 +51,10 @@ public class MainMenu : MonoBehaviour
         if (music != null)
         {
             AudioSource a = music.GetComponent<AudioSource>();
-            a.clip = CFG.Sounds.BackgroundMusic;
-            // Play is skipped when the clip is already playing, so the music does not restart when
-            // the menu reloads.
+            // Assigning a clip stops playback, so the clip is set only when it differs, and Play is
+            // skipped when it is already playing, so the music does not restart when the menu reloads.
+            if (a.clip != CFG.Sounds.BackgroundMusic)
+                a.clip = CFG.Sounds.BackgroundMusic;
             if (!a.isPlaying)
             {
                 a.Play();
@@ -84,7 +86,9 @@ public class MainMenu : MonoBehaviour
 
     public void PlayButton()
     {
-        StartCoroutine(LoadLevel());
+        // Further taps during the delay start no second load.
+        if (loadLevel == null)
+            loadLevel = StartCoroutine(LoadLevel());
     }
 
     IEnumerator LoadLevel()

@@ -68,20 +68,25 @@ public class PopupManager : ScriptableObject
     
     public void ShowAchievement(MedalData achievment)
     {
+        // Creates a separate popup for the medal, then restores the previously tracked popup so
+        // that closing actions and new pages still target it.
+        var _cachedPopup = _basicPopupInst;
         _basicPopupInst = null;
         ShowPopup(achievementPopup);
-        // If ShowPopup failed, _basicPopupInst is still null and the method stops here.
-        if (_basicPopupInst == null || achievment == null)
+        var medalPopup = _basicPopupInst;
+        _basicPopupInst = _cachedPopup;
+        // If ShowPopup failed, medalPopup is null and the method stops here.
+        if (medalPopup == null || achievment == null)
             return;
-        _basicPopupInst.name = achievment.title;
+        medalPopup.name = achievment.title;
         // Moves the popup under a sibling of its canvas named "FullScreen".
-        var parenttf = _basicPopupInst.transform.parent.parent.Find("FullScreen");
-        _basicPopupInst.transform.SetParent(parenttf);;
-        var popup = _basicPopupInst.GetComponentInChildren<MedalPopup>();
+        var parenttf = medalPopup.transform.parent.parent.Find("FullScreen");
+        medalPopup.transform.SetParent(parenttf);;
+        var popup = medalPopup.GetComponentInChildren<MedalPopup>();
         popup.SetMedal(achievment);
         // The lifetime grows with the number of queued items. For example, 3 children gives 5
         // seconds.
-        Destroy(_basicPopupInst, parenttf.childCount + 2);
+        Destroy(medalPopup, parenttf.childCount + 2);
     }
 
     //Pause Popups

@@ -155,6 +155,15 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void DragMovesTheDraggedControlNotTheSelectedOne()
+    {
+        // The stick has no button to select; the fire button was selected last.
+        Start(2);
+        Do("frames 5", "tap PauseButton", "frames 3", "tap CustomizeButton", "frames 3", "tap Fire", "drag Stick 30 -20");
+        AssertLayout(new Vector2(200, 150), new Vector2(-320, 180), 1);
+    }
+
+    [Fact]
     public void ControlsAreClampedToTheirPanelWhenLoadedAndDragged()
     {
         // The panel is 1080 x 600: x within 540 of its centre, y from 0 to 600.

@@ -235,6 +235,25 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
+    public void MedalPopupLeavesTheOpenPopupTracked()
+    {
+        // Shown during pause, the medal's popup leaves the pause popup to the resume button.
+        Start(2);
+        Do("frames 60", "tap PauseButton", "frames 3");
+        GameManager.OnEnemyKilled();
+        Assert.Single(Object.FindObjectsOfType<MedalPopup>());
+        Do("tap ResumeButton", "wait 5");
+        Assert.Empty(Object.FindObjectsOfType<PausePage>());
+
+        // Shown in play, it does not take the pause page.
+        Start(2);
+        Do("frames 60");
+        GameManager.OnEnemyKilled();
+        Do("tap PauseButton", "frames 3");
+        Assert.Single(Object.FindObjectsOfType<PausePage>());
+    }
+
+    [Fact]
     public void RequirementOperatorsCompareTheVariable()
     {
         Start();
@@ -245,5 +264,21 @@ public class ProgressTests : GameTest
         Assert.Equal(new[] { true, true, false }, Check(RequirementOperator.GreaterEquals));
         Assert.Equal(new[] { false, true, false }, Check(RequirementOperator.Equals));
         Assert.Equal(new[] { false, true, true }, Check(RequirementOperator.LessEquals));
+    }
+
+    [Fact]
+    public void RequirementStopsListeningToTheVariableWhenDestroyed()
+    {
+        Start();
+        var variable = Content.Variables["TagsCollected"];
+        int Listeners() => variable.ValueChanged?.GetInvocationList().Length ?? 0;
+        int before = Listeners();
+        var req = new GameObject("Req").AddComponent<VariableRequirement>();
+        req.variable = variable;
+        Do("frames 1");
+        Assert.Equal(before + 1, Listeners());
+        Object.Destroy(req.gameObject);
+        Do("frames 1");
+        Assert.Equal(before, Listeners());
     }
 }

@@ -36,9 +36,16 @@ namespace LORRITRO.Unlockables{
 
 
 		void Start () {
-			// The lambda is never unsubscribed, and the Variable asset outlives this object, so it
-			// keeps calling a destroyed component.
-			variable.ValueChanged += () => SendMessageUpwards("Invalidate", SendMessageOptions.DontRequireReceiver);
+			// The Variable asset outlives this object, so the handler is removed again in OnDestroy.
+			variable.ValueChanged += VariableChanged;
+		}
+
+		void OnDestroy () {
+			variable.ValueChanged -= VariableChanged;
+		}
+
+		void VariableChanged () {
+			SendMessageUpwards("Invalidate", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

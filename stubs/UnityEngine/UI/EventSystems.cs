@@ -38,7 +38,8 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Stand-in hook for the host's input: delivers one pointer event to target, as the
         /// input module would. A press selects the target if it is an interactable Selectable (else
-        /// clears the selection); every enabled EventTrigger on it gets the event, and a Button the click.</summary>
+        /// clears the selection) and becomes the drag target; every enabled EventTrigger on it gets the
+        /// event, and a Button the click.</summary>
         public static void SendPointer(GameObject target, EventTriggerType type, PointerEventData data)
         {
             if (!target.activeInHierarchy)
@@ -47,6 +48,7 @@ namespace UnityEngine.EventSystems
             {
                 var selectable = target.GetComponent<Selectable>();
                 data.selectedObject = selectable != null && selectable.isActiveAndEnabled && selectable.interactable ? target : null;
+                data.pointerDrag = target;
             }
             foreach (var trigger in target.GetComponents<EventTrigger>())
                 trigger.Execute(type, data);
@@ -80,6 +82,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position;
         public Vector2 delta;
         public Camera pressEventCamera;
+        public GameObject pointerDrag;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {

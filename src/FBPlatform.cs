@@ -60,8 +60,8 @@ public class FBPlatform : ISocialImplementation {
         FB.API("/app/scores", HttpMethod.GET, r => {
             Debug.Log(r.RawResult);
             if (r.Error == null) {
-                // Assumes a successful response has a data list; a failed request never calls
-                // callback.
+                // Assumes a successful response has a data list; a failed request calls back
+                // with no scores.
                 var entries = (IList<object>)r.ResultDictionary["data"];
 
                 LBScore[] scores = new LBScore[entries.Count];
@@ -87,6 +87,7 @@ public class FBPlatform : ISocialImplementation {
                 }
                 if (callback != null) callback(scores);
             }
+            else if (callback != null) callback(new LBScore[0]);
         });
     }
 
@@ -100,6 +101,7 @@ public class FBPlatform : ISocialImplementation {
             Debug.Log(result.RawResult);
             if (result.Error != null) {
                 Debug.LogError(result.Error);
+                if (callback != null) callback(false);
             }
             else {
                 GetUserInfo(callback);
@@ -117,6 +119,10 @@ public class FBPlatform : ISocialImplementation {
       GetPerms();
 
       FB.API("/me?fields=id,name,picture", HttpMethod.GET, r => {
+          if (r.Error != null) {
+              if (callback != null) callback(false);
+              return;
+          }
 
           IDictionary<string, object> pictureDict;
           Facebook.Unity.Utilities.TryGetValue(r.ResultDictionary, "picture", out pictureDict);

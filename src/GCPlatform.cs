@@ -29,10 +29,13 @@ public class GCPlatform : ISocialImplementation {
     }
 
     /// <summary>
-    /// silent and callback are ignored; the result goes only to _ProcessAuthentication.
+    /// silent is ignored; the result goes to _ProcessAuthentication, then to callback.
     /// </summary>
     public void SignIn(bool silent, Action<bool> callback) {
-        Social.localUser.Authenticate(_ProcessAuthentication);
+        Social.localUser.Authenticate(success => {
+            _ProcessAuthentication(success);
+            if (callback != null) callback(success);
+        });
     }
 
     /// <summary>
@@ -57,13 +60,13 @@ public class GCPlatform : ISocialImplementation {
             for (int i = 0; i < r.Length; i++) {
                 userIDs.Add(r[i].userID);
             }
-            // Assumes LoadUsers returns users in the same order as the scores; entries beyond
-            // users.Length stay null.
+            // LoadUsers may return fewer users, in any order: one entry per user returned, with
+            // that user's score.
             Social.LoadUsers(userIDs.ToArray(), users => {
-                LBScore[] scores = new LBScore[r.Length];
+                LBScore[] scores = new LBScore[users.Length];
                 for (int i = 0; i < users.Length; i++) {
                     scores[i] = new LBScore() {
-                        Score = r[i].value,
+                        Score = Array.Find(r, s => s.userID == users[i].id).value,
                         UserInfo = new LBUser() {
                             ID = users[i].id,
                             Name = users[i].userName
@@ -82,6 +85,10 @@ public class GCPlatform : ISocialImplementation {
     void _ProcessAuthentication(bool success) {
         if(success) {
             Debug.Log("Authenticated, checking achievements");
+            LocalUser = new LBUser() {
+                ID = Social.localUser.id,
+                Name = Social.localUser.userName
+            };
 
             // Request loaded achievements, and register a callback for processing them
             Social.LoadAchievements(_ProcessLoadedAchievements);
@@ -100,7 +107,7 @@ public class GCPlatform : ISocialImplementation {
 
         // Reports full progress on every successful sign-in, whatever the loaded achievements
         // contain.
-        Social.ReportProgress("Achievement01", 100.0, result => {
+        Social.ReportProgress(GPGSIds.achievement_fresh_meat, 100.0, result => {
             if (result) {
                 Debug.Log("Successfully reported achievement progress");
             } else {

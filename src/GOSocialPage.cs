@@ -10,6 +10,8 @@ public class GOSocialPage : ModalPage
 
     void Start()
     {
+        // The inspector texture is kept so it can be shown again on sign-out.
+        defaultavi = avatarImg.texture;
         MyWindow.title.text = "Share";
         MyWindow.OKButton.GetComponentInChildren<Text>().text = "RETURN";
 
@@ -26,9 +28,6 @@ public class GOSocialPage : ModalPage
 
     void OnAuthChanged(bool loggedIn)
     {
-        // The current texture is taken as the default each time, so a profile picture shown
-        // earlier would become the fallback.
-        defaultavi = avatarImg.texture;
         avatarImg.texture = SocialManager.platform.IsLoggedIn ? SocialManager.platform.LocalUser.Picture : defaultavi;
         loginBtnText.text = Social.localUser.authenticated ? "Sign Out" : "Sign In";
     }

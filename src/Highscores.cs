@@ -178,11 +178,13 @@ public class Highscores : ScriptableObject {
 				Debug.LogError("Could not fetch scores from server!");
 				return;
 			}
-			// The server reports success as -1. Any other value stops here without calling the
-			// callback.
+			// The server reports success as -1. Any other value stops here; the callback still
+			// runs, with the scores left empty.
 			if(callBackResult.error != -1)
 			{
 				Debug.LogError(callBackResult.error);
+				if(callback != null)
+					callback();
 				return;
 			}
 			Scores.AddRange(callBackResult.scores);
@@ -197,16 +199,17 @@ public class Highscores : ScriptableObject {
 	/// </summary>
 	public void FetchFriendScores(Action callback)
 	{
-		var curPlat = (FBPlatform)SocialManager.platform;
-		if(SocialManager.IsLoggedIn && curPlat.perms.ContainsKey("user_friends"))
+		var curPlat = SocialManager.platform as FBPlatform;
+		if(SocialManager.IsLoggedIn && curPlat != null && curPlat.perms.ContainsKey("user_friends"))
 		{
 			_userID = SocialManager.platform.LocalUser.ID;
 			FB.API("me/friends",
 				HttpMethod.GET, (r) =>
 				{       
 					// The Graph response "data" is a list of objects, each with an "id". Every
-					// call appends those IDs to _friends_list again.
+					// call rebuilds _friends_list from those IDs.
 					List<object> list = (List<object>)r.ResultDictionary["data"];
+					_friends_list = string.Empty;
 
 					foreach(Dictionary<string, object> friend in list)
 					{
@@ -250,7 +253,9 @@ public class Highscores : ScriptableObject {
 			// The list is replaced only when the response arrives, so it reflects whichever
 			// request finished last.
 			Scores.Clear ();
-			Scores.AddRange(callBackResult.scores);
+			// An error response has no scores array; the list is left empty.
+			if(callBackResult.scores != null)
+				Scores.AddRange(callBackResult.scores);
 
 			if(callback != null)
 				callback();
@@ -341,12 +346,12 @@ public class Highscores : ScriptableObject {
 	void WebPost(string uri, WWWForm postData, Action<string> callback)
 	{
 		// A ScriptableObject cannot run coroutines, so a temporary GameObject hosts it. The object
-		// is destroyed inside the callback, which runs only when the request succeeds.
+		// is destroyed inside the callback, which gets null text when the request fails.
 		var webRequest = UnityWebRequest.Post (uri,postData);
 
 		var tmp = new GameObject("webRequest", new Type[]{typeof(DummyBehaviour)});
 
-		tmp.GetComponent<DummyBehaviour> ().StartCoroutine (WebRequest(webRequest, (string text) => { callback(text); GameObject.DestroyImmediate(tmp, true); }));
+		tmp.GetComponent<DummyBehaviour> ().StartCoroutine (WebRequest(webRequest, (string text) => { if (text != null) callback(text); GameObject.DestroyImmediate(tmp, true); }));
 	}
 
 	void WebGet(string uri, Action<string> callback)
@@ -355,7 +360,7 @@ public class Highscores : ScriptableObject {
 
 		var tmp = new GameObject("webRequest", new Type[]{typeof(DummyBehaviour)});
 
-		tmp.GetComponent<DummyBehaviour> ().StartCoroutine (WebRequest(webRequest, (string text) => { callback(text); GameObject.DestroyImmediate(tmp, true); }));
+		tmp.GetComponent<DummyBehaviour> ().StartCoroutine (WebRequest(webRequest, (string text) => { if (text != null) callback(text); GameObject.DestroyImmediate(tmp, true); }));
 	}
 
 	IEnumerator WebRequest(UnityWebRequest www, Action<string> callback)
@@ -364,6 +369,8 @@ public class Highscores : ScriptableObject {
 
 		if (www.isNetworkError || www.isHttpError) {
 			Debug.Log ("Webrequest error! " + www.error);
+			if(callback != null)
+				callback(null);
 		} else {
 			if(callback != null)
 				callback(www.downloadHandler.text);

@@ -71,13 +71,11 @@ public class SocialLoginButton : MonoBehaviour {
                 UpdateLoginStatus(status);
                 if (status) {
                     onPostLogin?.Invoke();
+                    Highscores.inst.FetchUserScore((Score score) => {
+                        // The server score raises the local MaxFloor; a lower one leaves it.
+                        CFG.Stats.SetHighscore(score.score);
+                    });
                 }
-                // The score is fetched even when sign-in failed.
-                Highscores.inst.FetchUserScore((Score score) => {
-                    // The server score replaces the local MaxFloor outright, even when it is
-                    // lower.
-                    CFG.Stats.MaxFloor = score.score;
-                });
             });
         }
     }

@@ -65,6 +65,16 @@ public class SocialTests : GameTest
     }
 
     [Fact]
+    public void SignInKeepsAHigherLocalRecord()
+    {
+        StartAsAnn();
+        CFG.Stats.MaxFloor = 9;
+        Highscores.inst.PostScore("1001", 7);
+        Do("tap SocialButton", "frames 2", "tap LoginButton", "wait 1");
+        Assert.Equal(9, CFG.Stats.MaxFloor);
+    }
+
+    [Fact]
     public void OnIosGameCenterSignsInAtStartAndCannotSignOut()
     {
         Application.platform = RuntimePlatform.IPhonePlayer;
@@ -77,6 +87,21 @@ public class SocialTests : GameTest
         Assert.Contains("Error: Cannot logout of GameCenter?!", Log);
         Assert.Equal("Sign in", Text("LoginButton/Text"));
         Assert.Equal("Signed in", Text("SocialStatus"));
+    }
+
+    [Fact]
+    public void OnIosSignInCallsBackAndScoresAreSentAndListed()
+    {
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        StartAsAnn();
+        bool? signedIn = null;
+        SocialManager.SignIn(false, s => signedIn = s);
+        Assert.True(signedIn);
+
+        Highscores.SendScore(4);
+        Do("frames 2", "tap SCORES", "frames 2");
+        Assert.DoesNotContain("Exception", Log);
+        Assert.Equal("4", Find("HighscoresPage(Clone)").GetComponentInChildren<ScoreCard>().scoreText.text);
     }
 
     [Fact]
@@ -140,7 +165,30 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void AnErrorResultDoesNotCallBack()
+    public void FriendIdsAreNotAddedAgainOnEachFetch()
+    {
+        StartAsAnn();
+        SocialManager.SignIn(false, null);
+        Highscores.inst.FetchFriendScores(null);
+        Do("frames 2");
+        Highscores.inst.FetchFriendScores(null);
+        Do("frames 2");
+        Assert.Equal("1002,1003,", Highscores.inst.GetFriends());
+        var requests = Log.Split('\n').Where(l => l.Contains("friend_ids=")).ToArray();
+        Assert.Equal(requests[0], requests[1]);
+    }
+
+    [Fact]
+    public void AFailedFacebookScoresRequestCallsBackWithNoScores()
+    {
+        StartAsAnn();
+        LBScore[] scores = null;
+        SocialManager.platform.FetchScores(SocialManager.leaderboardID, s => scores = s);
+        Assert.Empty(scores);
+    }
+
+    [Fact]
+    public void AnErrorResultCallsBackWithNoScores()
     {
         StartAsAnn();
         // A server that answers every request with an error result.
@@ -163,7 +211,8 @@ public class SocialTests : GameTest
         Do("frames 2");
         busy.Stop();
         Assert.Contains("Error: 3", Log);
-        Assert.False(called);
+        Assert.True(called);
+        Assert.Empty(Highscores.inst.GetScores());
     }
 
     [Fact]

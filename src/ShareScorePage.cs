@@ -48,9 +48,9 @@ public class ShareScorePage : ModalPage
                 aText.text = string.Format(textsMap[aText.name], "NEW", GameSaveData.inst.SHARE_SCORE_POPUP ? "off" : "on");
             }
         }
-        // Assumes the social platform is a FBPlatform, otherwise the cast throws.
-        var fbSM = (FBPlatform)SocialManager.platform;
-        if (SocialManager.IsLoggedIn  && fbSM.perms.ContainsKey("publish_actions")
+        // Only a FBPlatform has publish permissions; on any other platform the field stays hidden.
+        var fbSM = SocialManager.platform as FBPlatform;
+        if (SocialManager.IsLoggedIn && fbSM != null && fbSM.perms.ContainsKey("publish_actions")
             && fbSM.perms["publish_actions"])
         {
             // The message field is only shown when the publish_actions permission has been

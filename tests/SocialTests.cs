@@ -99,6 +99,7 @@ public class SocialTests : GameTest
         Assert.True(signedIn);
 
         Highscores.SendScore(4);
+        PopupManager.inst.ShowSharePage();
         Do("frames 2", "tap SCORES", "frames 2");
         Assert.DoesNotContain("Exception", Log);
         Assert.Equal("4", Find("HighscoresPage(Clone)").GetComponentInChildren<ScoreCard>().scoreText.text);

@@ -25,6 +25,7 @@ public class AbilityManager : MonoBehaviour
     public float abilitySoundDelay = 0.25f;
     public int ActiveAbility;
     public static UnityEngine.Events.UnityAction onNewAbility;
+    private Coroutine abilityUsed;
 
     private Player player;
     void Awake()
@@ -121,7 +122,7 @@ public class AbilityManager : MonoBehaviour
             // Cleared before the effect starts, so a second call within the same frame cannot use
             // the ability twice.
             HasAbility = false;
-            inst.StartCoroutine(inst._AbilityUsed());
+            inst.abilityUsed = inst.StartCoroutine(inst._AbilityUsed());
             // The ability sound plays here and again in OnPowerupUsed, so one use plays it twice.
             GameManager.OnPowerupUsed(inst.ActiveAbility);
             GameManager.SFX.PlayOneShot(inst.ACFG.AbilityUsed);
@@ -177,6 +178,9 @@ public class AbilityManager : MonoBehaviour
         // restarts at zero.
         if (Tags == maxTags)
         {
+            // A use just before must not clear this new ability when its delay ends.
+            if (abilityUsed != null)
+                StopCoroutine(abilityUsed);
             HasAbility = true;
             if (onNewAbility != null && HasAbility)
                 onNewAbility();

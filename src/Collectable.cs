@@ -95,7 +95,7 @@ public class Collectable : MonoBehaviour {
         Debug.Log("Tag Touched!");
         GameObject target = GameObject.Find("PowerUp");
         Companion.Fetch(transform, () => {
-            if (target == null || transform == null) return;
+            if (target == null || this == null) return;
             StartCoroutine(CollectAnim(0.5f, target));
         });
     }

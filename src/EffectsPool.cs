@@ -23,8 +23,7 @@ public class EffectsPool : MonoBehaviour
     public void OnEnable()
     {
         Debug.Log("Initializing EffectPool: " + name);
-        // Registers by poolName but removes by object name on disable, so the two must match for a
-        // pool to leave the table.
+        // Registered by poolName while enabled.
         pools[poolName] = this;
         if (_TestFire)
         {
@@ -34,7 +33,7 @@ public class EffectsPool : MonoBehaviour
 
     private void OnDisable()
     {
-        pools.Remove(gameObject.name);
+        pools.Remove(poolName);
     }
 
     public bool _TestFire;

@@ -31,10 +31,14 @@ public class Enemy : MonoBehaviour {
         sfx = GetComponent<AudioSource>();
         body = GetComponent<Rigidbody2D>();
         characterBody = GetComponent<CharacterBody>();
-        // Weapons are instantiated on each enable, so a pooled enemy gains another gun and knife
-        // every time it respawns.
+        // Weapons are instantiated on each enable, replacing those of the last one, so a pooled
+        // enemy keeps one gun and one knife however often it respawns.
+        if (myGun.transform.IsChildOf(transform))
+            Destroy(myGun.gameObject);
         myGun = Instantiate(myGun, anim.transform).GetComponentInChildren<PlayerWeapon>(true);
 
+        if (myKnife.transform.IsChildOf(transform))
+            Destroy(myKnife.gameObject);
         myKnife = Instantiate(myKnife, anim.transform).GetComponentInChildren<MeleeWeapon>(true);
 
         player = GameObject.FindObjectOfType<Player>();
@@ -188,16 +192,19 @@ public class Enemy : MonoBehaviour {
         var spawnObj = Random.Range(0, 100) >= 99 ? devilPrefab : angelPrefab;
         GameObject go = (GameObject)ObjectPooler.SpawnObject(spawnObj, transform.position, transform.rotation );
         GameObject tag = (GameObject)ObjectPooler.SpawnObject(deathSpawnObject, transform.position + tagSpawnOffset, Quaternion.identity);
-        // The body stays 3 seconds for the death animation; the spirit and tag last 10.
+        // The body stays 3 seconds for the death animation; the spirit and tag last 10, timed by
+        // the pooler since the despawned body's own coroutines stop.
         StartCoroutine(_Destroy(gameObject, 3));
-        StartCoroutine(_Destroy(go, 10));
-        StartCoroutine(_Destroy(tag, 10));
+        ObjectPooler.instance.StartCoroutine(_Destroy(go, 10));
+        ObjectPooler.instance.StartCoroutine(_Destroy(tag, 10));
     }
 
     IEnumerator _Destroy(GameObject go, float delay)
     {
         yield return new WaitForSeconds(delay);
-        ObjectPooler.DespawnObject(go);
+        // A tag collected in the meantime is already destroyed.
+        if (go != null)
+            ObjectPooler.DespawnObject(go);
     }
 
     void TakeDamage(Transform bullet, int damage)

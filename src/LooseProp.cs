@@ -17,7 +17,7 @@ public class LooseProp : MonoBehaviour
         dir.y = 0;
         transform.Translate(dir.normalized * -Random.Range(minDist, maxDist));
 
-        var raycastdown = Physics2D.Raycast(transform.position + (Vector3.up * 0.1f), Vector3.down, 0.1f, floormask);
+        var raycastdown = Physics2D.Raycast(transform.position + (Vector3.up * 0.1f), Vector3.down, 0.2f, floormask);
         if (raycastdown.collider == null)
         {
             Destroy(this.gameObject);

@@ -181,17 +181,17 @@ public class ObjectPool
             // An empty queue grows by 5, so Dequeue does not throw while the prefab is set.
             Grow(5);
         }
+        var obj = queue.Dequeue();
         //Refactor the container name to indicate its inner values;
         container.name = ToString();
 
-        return queue.Dequeue();
+        return obj;
     }
 
     public override string ToString()
     {
-        // The container name shows the queue count minus one, which matches what remains after the
-        // Dequeue that follows.
-        return $"{prefab.name} [ {queue.Count - 1} / {size} ]";
+        // The container name shows the count left in the queue.
+        return $"{prefab.name} [ {queue.Count} / {size} ]";
     }
 
 }

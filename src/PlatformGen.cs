@@ -13,7 +13,7 @@ public class PlatformGen : MonoBehaviour {
 
     private BoxCollider2D bounds;
     private PlatformTile[] tiles;
-    private Transform tilePrefab;
+    [SerializeField] private Transform tilePrefab;
     
     private System.Collections.Generic.List<PlatformTile> activeTiles = new System.Collections.Generic.List<PlatformTile>();
 
@@ -59,6 +59,7 @@ public class PlatformGen : MonoBehaviour {
         {
             tile.SetSheet(newSheet);
         }
+        spriteSet = newSheet;
     }
 
     public void SetBiome(BiomeData newBiome)
@@ -230,6 +231,7 @@ public class PlatformGen : MonoBehaviour {
         tiles = platformContainer.GetComponentsInChildren<PlatformTile>();
         foreach (var tile in tiles)
             DestroyImmediate(tile.gameObject, true);
+        activeTiles.Clear();
     }
 
     [ContextMenu("Create")]
@@ -259,6 +261,7 @@ public class PlatformGen : MonoBehaviour {
         }
 
         platformContainer.name = string.Format("Tiles[{0}]", tileI);
+        tiles = platformContainer.GetComponentsInChildren<PlatformTile>();
 
         RandomizePlatform(0);
 

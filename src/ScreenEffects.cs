@@ -76,6 +76,7 @@ public class ScreenEffects : MonoBehaviour
 
     public void FadeScreen(Color tintColor, float duration)
     {
+        tintPanel.color = tintColor;
         anim.speed = 1 / duration;
         anim.Play("SE_FadeIn");
     }
@@ -107,9 +108,11 @@ public class ScreenEffects : MonoBehaviour
 
     public static void StopAllEffects()
     {
-        // Stopping coroutines mid-curve skips the final reset, so the time scale stays wherever
-        // the curve left it.
+        // Stopping coroutines mid-curve skips the curve's final reset, so it is done here; while
+        // paused, resuming restores the time scale.
         inst.StopAllCoroutines();
+        if (!GameManager.IsPaused)
+            Time.timeScale = 1;
     }
 
     /// <summary>

@@ -68,6 +68,19 @@ public class ActionTests : GameTest
     }
 
     [Fact]
+    public void AKilledEnemysSpiritGoesBackToThePoolAfterTenSeconds()
+    {
+        Level();
+        PlaceEnemy(1.8f, 0, false).Kill();
+        var spirit = GameObject.Find("Angel(Clone)") ?? GameObject.Find("Devil(Clone)");
+        Do("wait 9.5");
+        Assert.True(spirit.activeSelf);
+        Do("wait 1");
+        Assert.False(spirit.activeSelf);
+        Assert.DoesNotContain("Exception", Log);
+    }
+
+    [Fact]
     public void EnemySeesAtItsHeightWhenFacingAndStabsWithinOneUnit()
     {
         Level();
@@ -125,6 +138,8 @@ public class ActionTests : GameTest
         Do("frames 30");
         Assert.Equal(2, enemy.health);
         Assert.True(enemy.myGun.gameObject.activeInHierarchy && enemy.myKnife.gameObject.activeInHierarchy);
+        // Still one gun and one knife.
+        Assert.Equal(2, enemy.GetComponentsInChildren<PlayerWeapon>(true).Length);
         Assert.Equal(active, Enemy.ActiveEnemies);
         Assert.Equal(at.y, enemy.transform.position.y, 2);
         Assert.DoesNotContain("Exception", Log);
@@ -159,6 +174,22 @@ public class ActionTests : GameTest
         Assert.False(crate == null);
         Do("wait 3");
         Assert.True(crate == null);
+    }
+
+    [Fact]
+    public void ALoosePropWhoseFloorLiesJustBelowItsPivotStaysWhenPushed()
+    {
+        Level();
+        var crate = Place("Crate", At.x + 0.64f, At.y - 0.32f);
+        // The tile's top 0.04 below the crate's pivot.
+        crate.transform.position += Vector3.up * 0.1f;
+        float x = crate.transform.position.x;
+        Do("axis 0.1");
+        for (int i = 0; i < 300 && crate != null && crate.transform.position.x == x; i++)
+            Do("frames 1");
+        Do("frames 5");
+        Assert.False(crate == null);
+        Assert.NotEqual(x, crate.transform.position.x);
     }
 
     [Fact]
@@ -252,6 +283,20 @@ public class ActionTests : GameTest
             // R reloads the level: the old manager's listener goes with it.
             Do("key R", "frames 5");
         }
+    }
+
+    [Fact]
+    public void AnAbilityEarnedRightAfterUsingOneIsKept()
+    {
+        Level();
+        for (int i = 0; i < 3; i++)
+            GameManager.ItemCollected(null);
+        AbilityManager.inst.ActiveAbility = 1;
+        AbilityManager.UsePowerup();
+        for (int i = 0; i < 3; i++)
+            GameManager.ItemCollected(null);
+        Do("wait 1.5");
+        Assert.True(AbilityManager.HasAbility);
     }
 
     [Fact]

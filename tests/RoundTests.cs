@@ -154,6 +154,36 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void APlatformWithItsOwnSheetTakesItBackAfterAnotherBiome()
+    {
+        StartRound();
+        var p = Object.FindObjectsOfType<PlatformGen>().First();
+        var (sewers, caves) = (LevelContent.Biomes[0].platformData, LevelContent.Biomes[1].platformData);
+        // As a platform prefab that comes with its sheet.
+        LevelContent.Field(p, "spriteSet", sewers);
+        p.SetSheet(caves);
+        p.SetSheet(sewers);
+        p.RandomizePlatform(0);
+        Assert.All(p.GetComponentsInChildren<PlatformTile>(), t => Assert.StartsWith("Sewers", t.Sprite.sprite.name));
+    }
+
+    [Fact]
+    public void StoppingTheEffectsMidCurveRestoresTimeAndAFadeTakesItsTint()
+    {
+        StartRound();
+        AbilityManager.ForceUsePowerup(3);
+        Do("wait 1");
+        Assert.True(Time.timeScale < 1);
+        ScreenEffects.StopAllEffects();
+        Do("frames 1");
+        Assert.Equal(1, Time.timeScale);
+
+        var fx = Object.FindObjectOfType<ScreenEffects>();
+        fx.FadeScreen(Color.red, 1);
+        Assert.Equal(Color.red, fx.tintPanel.color);
+    }
+
+    [Fact]
     public void ThePlayerMovesJumpsFiresIsStunnedByABulletAndBreaksThroughOnALongFall()
     {
         StartRound();

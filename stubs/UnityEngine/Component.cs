@@ -107,6 +107,12 @@ namespace UnityEngine
         {
             Engine.StopCoroutines(this);
         }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null && routine.owner == this)
+                routine.done = true;
+        }
     }
 
     public class ScriptableObject : Object

@@ -129,7 +129,7 @@ namespace UnityEngine
             return true;
         }
 
-        internal bool IsChildOf(Transform parent)
+        public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t.m_Parent)
                 if (t == parent)

@@ -76,9 +76,9 @@ public class CharacterBody : MonoBehaviour
     public void Jump(float jumpHeight)
     {
         velocity.y = 0;
-        // sqrt(2*g*h) is the launch speed that peaks at jumpHeight under Gravity; resetting y
-        // first keeps falling speed from eating the jump.
-        AddForce(Vector2.up * Mathf.Sqrt(2*Gravity*jumpHeight));
+        // AddForce scales both the jump and Gravity by Mass, so the launch speed sqrt(2*g*Mass*h)
+        // peaks at jumpHeight; resetting y first keeps falling speed from eating the jump.
+        AddForce(Vector2.up * Mathf.Sqrt(2*Gravity*jumpHeight/Mass));
     }
 
     void ClampForces()

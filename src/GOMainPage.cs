@@ -126,10 +126,15 @@ public class GOMainPage : ModalPage
 
     public void UpdateGUI()
     {
-        // Shows final values with no animation and stops any running tally from giving more
-        // experience.
+        // Shows final values with no animation and stops any running tally; the rank is given at
+        // once the experience the tally has not given yet.
         stopTally = true;
         expEarned = CFG.Stats.ExpSum;
+        if (expEarned > GameManager.inst.expGiven)
+        {
+            GameManager.inst.Ranks.GiveExp(expEarned - GameManager.inst.expGiven);
+            GameManager.inst.expGiven = expEarned;
+        }
         scoreEarned = GameManager.Score;
         txtScore.text = string.Format("{0}", GameManager.Score);
         txtExp.text = string.Format("{0}", expEarned);

@@ -64,16 +64,22 @@ public class GameManager : MonoBehaviour
 
     void Awake()
     {
-        // A second manager destroys its own object, yet inst is still set to this one below, so
-        // the newest instance wins the static slot.
+        // A second manager destroys its own object and leaves the static slot to the first; the
+        // manager of a reloaded scene takes it, since the old one is destroyed by then.
         if(inst != null)
+        {
             Destroy(this.gameObject);
+            return;
+        }
 
         inst = this;
     }
 
     public void Start()
     {
+        // A second manager, destroyed in Awake, starts no round.
+        if (inst != this)
+            return;
         Application.targetFrameRate = 30;
         inst = this;        
 
@@ -94,7 +100,10 @@ public class GameManager : MonoBehaviour
     void OnDisable()
     {
         // The static callbacks outlive this object, so they are cleared here to drop handlers from
-        // an unloaded scene; onPauseChanged and onPowerupUsed are not cleared.
+        // an unloaded scene; onPauseChanged and onPowerupUsed are not cleared. A second manager
+        // leaves the round's handlers.
+        if (inst != this)
+            return;
         onNewGame = null;
         onItemCollect = null;
         onDescent = null;

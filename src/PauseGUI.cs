@@ -35,30 +35,40 @@ public class PauseGUI : MonoBehaviour
 
         defaulttags = abilityImg.sprite;
 
-        // These subscriptions are added on every Start, and only onNewGame is removed in
-        // OnDisable.
-        AbilityManager.onNewAbility += () => { AbilityManager.RandomAbilitySpin(LORRITRO.CFG.CFG.AbilityCFG.SpinnerDuration); };
+        // These subscriptions are added on every Start and removed in OnDisable, so a reloaded
+        // level's objects are the only ones they reach.
+        AbilityManager.onNewAbility += OnNewAbilitySpin;
         GameManager.onNewGame += OnNewGame;
-        CustomEvent.AddListener("OnTagCollected", () => {
-            // A tag count of zero is skipped, so the counter is not reset here.
-            if (AbilityManager.Tags == 0) return;
-            tagCounter.SetInteger("tags", AbilityManager.Tags);
-            Debug.Log(AbilityManager.Tags);
-        });
+        CustomEvent.AddListener("OnTagCollected", OnTagCollected);
+        CustomEvent.AddListener("OnNewAbility", OnNewAbility);
+        CustomEvent.AddListener("OnAbilityUsed", OnAbilityUsed);
+    }
 
-        CustomEvent.AddListener("OnNewAbility", () => {
-            // The value maxTags+1 is used as the counter state for a new ability.
-            tagCounter.SetInteger("tags", AbilityManager.maxTags+1);
-            Debug.Log("newAbility");
-        });
+    void OnNewAbilitySpin()
+    {
+        AbilityManager.RandomAbilitySpin(LORRITRO.CFG.CFG.AbilityCFG.SpinnerDuration);
+    }
 
-        CustomEvent.AddListener("OnAbilityUsed", () => {
+    void OnTagCollected()
+    {
+        // A tag count of zero is skipped, so the counter is not reset here.
+        if (AbilityManager.Tags == 0) return;
+        tagCounter.SetInteger("tags", AbilityManager.Tags);
+        Debug.Log(AbilityManager.Tags);
+    }
 
-            tagCounter.SetInteger("tags", 0);
-            abilityImg.sprite = defaulttags;
-            Debug.Log("used ability");
+    void OnNewAbility()
+    {
+        // The value maxTags+1 is used as the counter state for a new ability.
+        tagCounter.SetInteger("tags", AbilityManager.maxTags+1);
+        Debug.Log("newAbility");
+    }
 
-        });
+    void OnAbilityUsed()
+    {
+        tagCounter.SetInteger("tags", 0);
+        abilityImg.sprite = defaulttags;
+        Debug.Log("used ability");
     }
 	
 	// Update is called once per frame
@@ -74,7 +84,8 @@ public class PauseGUI : MonoBehaviour
 
     void OnValidate()
     {
-        abilityImg.sprite = defaulttags;
+        if (abilityImg != null)
+            abilityImg.sprite = defaulttags;
         UpdateClosedAnimation();
 
     }
@@ -83,6 +94,10 @@ public class PauseGUI : MonoBehaviour
     {
 
         GameManager.onNewGame -= OnNewGame;
+        AbilityManager.onNewAbility -= OnNewAbilitySpin;
+        CustomEvent.RemoveListener("OnTagCollected", OnTagCollected);
+        CustomEvent.RemoveListener("OnNewAbility", OnNewAbility);
+        CustomEvent.RemoveListener("OnAbilityUsed", OnAbilityUsed);
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ public class PlayerStateAction
             return;
         PlatformGen plat = c.gameObject.GetComponentInParent<PlatformGen>();
         // Remembering the last platform stops repeated contacts with one platform from tilting it
-        // again within the same landing.
+        // again within the same landing; the landing forgets it.
         if(plat != null && lastPlat != plat)
         {
             lastPlat = plat;
@@ -95,6 +95,7 @@ public class PlayerStateAction
         }
         // Reset after every landing so the next fall counts from zero.
         descentCount = 0;
+        lastPlat = null;
     }
 
     private void OnPlayerDescent()

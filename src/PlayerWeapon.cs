@@ -38,9 +38,10 @@ public class PlayerWeapon : MonoBehaviour
 
     void OnDisable()
     {
-      // Stopping coroutines here keeps FireRoutine from resuming on re-enable with a stale
-      // isFiring.
+      // Stopping coroutines here keeps FireRoutine from resuming on re-enable; isFiring is
+      // cleared with it, so the next Fire(true) starts a new routine.
       StopAllCoroutines();
+      isFiring = false;
     }
 
     IEnumerator FireRoutine()

@@ -83,6 +83,21 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
+    public void ShowingTheFinalValuesMidTallyGivesTheRankAllTheExpShown()
+    {
+        Start(2);
+        Do("frames 60");
+        Descend(10);
+        Object.FindObjectOfType<FireWall>().transform.position = GameManager.player.transform.position;
+        Do("wait 2.6");
+        Assert.InRange(CFG.Rank.Exp, 1, CFG.Stats.ExpSum - 1);
+        Object.FindObjectOfType<GOMainPage>().UpdateGUI();
+        Do("wait 2");
+        Assert.Equal("+" + CFG.Stats.ExpSum + " EXP", Text("Exp"));
+        Assert.Equal(CFG.Stats.ExpSum, CFG.Rank.Exp);
+    }
+
+    [Fact]
     public void CompanionsListUnlockedFirstAndEquipAndUnequip()
     {
         Start();

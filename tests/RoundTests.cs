@@ -86,6 +86,19 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void ASecondManagerLeavesTheRoundToTheFirst()
+    {
+        StartRound();
+        var first = GameManager.inst;
+        Object.Instantiate(first);
+        Do("frames 2");
+        Assert.Same(first, GameManager.inst);
+        Assert.Single(Object.FindObjectsOfType<GameManager>());
+        // Floors, descents and the long fall's break still count.
+        FallFromRow0OntoRow6();
+    }
+
+    [Fact]
     public void PlatformsAppearBelowTheCameraAreReusedAndTakeTheBiomeOfTheirElevation()
     {
         StartRound(props: true);
@@ -243,6 +256,25 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void AFallTiltsAPlatformTiltedOnAnEarlierLanding()
+    {
+        // The start's landing tilts row 0; its platform comes back as row 6.
+        StartRound();
+        var row0 = Object.FindObjectsOfType<PlatformGen>().Single(p => p.transform.position.y == -1.5f && p.transform.position.x < 0);
+        Assert.NotEqual(Quaternion.identity, row0.transform.rotation);
+        for (int i = 0; i < 4; i++)
+        {
+            Put(-1.2f, Player.transform.position.y - 1.8f);
+            Do("frames 20");
+        }
+        // Two floors onto row 6 tilt it.
+        Put(-1.2f, -12.9f);
+        Do("frames 40");
+        Assert.Equal(-13.5f, row0.transform.position.y);
+        Assert.NotEqual(Quaternion.identity, row0.transform.rotation);
+    }
+
+    [Fact]
     public void TouchControlsMoveJumpFireAndTiltAndTheAbilityButtonShowsWhileOneIsHeld()
     {
         StartRound();
@@ -355,6 +387,22 @@ public class RoundTests : GameTest
         Assert.False(GameManager.IsPaused);
         Assert.Equal(1, Time.timeScale);
         Assert.True(jump.activeSelf);
+    }
+
+    [Fact]
+    public void AfterARetryOnlyTheNewControlsAndHudAnswerTagsAndAbilities()
+    {
+        StartRound();
+        Do("tap PauseButton", "tap RetryButton", "frames 40");
+        int from = Log.Length;
+        for (int i = 0; i < 3; i++)
+            GameManager.ItemCollected(null);
+        AbilityManager.inst.ActiveAbility = 2;
+        Do("press Ability", "lift Ability", "wait 1.1");
+        var log = Log.Substring(from);
+        Assert.Single(log.Split('\n'), l => l.Contains("used ability"));
+        Assert.DoesNotContain("Error", log);
+        Assert.False(Touch.abilityButton.gameObject.activeSelf);
     }
 
     [Fact]

@@ -74,18 +74,17 @@ namespace LORRITRO.MobileInput
         {
             myPlayer = FindObjectOfType<Player>();
             CustomEvent.AddListener("OnGameOver", OnGameOver);
-            // After an ability is used, the button hides after one second.
-            CustomEvent.AddListener("OnAbilityUsed", () =>
-            {
-                StartCoroutine(HideAbilityButton());
-            });
-            CustomEvent.AddListener("OnTagCollected", () =>
-            {
-                abilityButton.gameObject.SetActive(AbilityManager.HasAbility);
-            });
+            CustomEvent.AddListener("OnAbilityUsed", OnAbilityUsed);
+            CustomEvent.AddListener("OnTagCollected", OnNewAbility);
             GameManager.onPauseChanged += OnPauseChanged;
             GameManager.onNewGame += OnNewGame;
             abilityButton.gameObject.SetActive(false);
+        }
+
+        // After an ability is used, the button hides after one second.
+        private void OnAbilityUsed()
+        {
+            StartCoroutine(HideAbilityButton());
         }
 
         private IEnumerator HideAbilityButton()
@@ -94,13 +93,11 @@ namespace LORRITRO.MobileInput
             abilityButton.gameObject.SetActive(false);
         }
 
-        /// <summary>
-        /// Only the listeners and delegates below are removed; the lambda listeners added in Start
-        /// stay registered.
-        /// </summary>
         private void OnDisable()
         {
             CustomEvent.RemoveListener("OnGameOver", OnGameOver);
+            CustomEvent.RemoveListener("OnAbilityUsed", OnAbilityUsed);
+            CustomEvent.RemoveListener("OnTagCollected", OnNewAbility);
             GameManager.onPauseChanged -= OnPauseChanged;
             GameManager.onNewGame -= OnNewGame;
             AbilityManager.onNewAbility -= OnNewAbility;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Enemies, barrels, walls and loose props, tags and abilities, the fire wall and the companion
-/// (J10-J13, J17) in the level the host builds.</summary>
+/// in the level the host builds.</summary>
 public class ActionTests : GameTest
 {
     static Player Player => GameManager.player;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Main menu, popups and pages, settings and the control layout (J2-J5) through the host's menu and
+/// Main menu, popups and pages, settings and the control layout through the host's menu and
 /// level content.
 /// </summary>
 public class MenuTests : GameTest

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Death, game over and retry, companion select, ranks and save, medals (J14, J18-J20) through the
+/// Death, game over and retry, companion select, ranks and save, medals through the
 /// host's content; the level's fire wall does the killing.
 /// </summary>
 public class ProgressTests : GameTest

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// A round of the level (J6-J9, J15, J16) through the host's level scene, and the rules it rests on.
+/// A round of the level through the host's level scene, and the rules it rests on.
 /// Rows are 2 apart from -1.5 down (the player stands 0.32 above a row); rows 0-5 have their gap at
 /// x 0, row 6 at 0.48. Props and the fire wall are off unless a test is about them.
 /// </summary>

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Sign-in, leaderboard and share (J21-J23) against the score-server stand-in started here on a
+/// Sign-in, leaderboard and share against the score-server stand-in started here on a
 /// free port, as Ann (1001) with the Facebook friends Bob (1002) and Cy (1003).
 /// </summary>
 public class SocialTests : GameTest

@@ -73,11 +73,11 @@ public class Collectable : MonoBehaviour {
             // The target is recomputed every frame so it tracks the moving camera.
             var tpos = Camera.main.ViewportToWorldPoint(collectionScreenTarget);
             t += Time.deltaTime;
-            float _t = t / duration;
+            float progress = t / duration;
             // Squaring the progress eases in: at half the duration the tag has moved a quarter of
             // the way.
-            transform.position = Vector3.Lerp(startPos, tpos, _t * _t);
-            transform.localScale = Vector3.one * sizeCurve.Evaluate(_t);
+            transform.position = Vector3.Lerp(startPos, tpos, progress * progress);
+            transform.localScale = Vector3.one * sizeCurve.Evaluate(progress);
             yield return new WaitForEndOfFrame();
         }
         // Nothing is counted after game over, but the tag is still destroyed.

@@ -129,25 +129,25 @@ public class Enemy : MonoBehaviour {
         }
     }
 
-    float TargetHeading(Transform targetPos)
+    float TargetHeading(Transform target)
     {
         // Gives +1 when the source is in front of the facing and -1 when behind, fed to the hit
         // animation.
-        return Mathf.Sign(targetPos.position.x - transform.position.x) * transform.localScale.x;
+        return Mathf.Sign(target.position.x - transform.position.x) * transform.localScale.x;
     }
 
-    bool CanSee(Transform targetPos)
+    bool CanSee(Transform target)
     {
         bool BlockTest()
         {
             // Sight is only the same height within half a unit and facing the player, with no
             // obstacle test.
-            return Mathf.Abs(targetPos.position.y - transform.position.y) < 0.5f;
+            return Mathf.Abs(target.position.y - transform.position.y) < 0.5f;
         }
 
         bool FacingTest()
         {
-            return Mathf.Sign(targetPos.position.x - transform.position.x) == transform.localScale.x;
+            return Mathf.Sign(target.position.x - transform.position.x) == transform.localScale.x;
         }
         return BlockTest() && FacingTest();
     }

@@ -4,14 +4,14 @@ using UnityEngine.UI;
 
 public class GOSocialPage : ModalPage
 {
-    Texture defaultavi;
+    Texture defaultAvatar;
     public RawImage avatarImg;
     public Text loginBtnText;
 
     void Start()
     {
         // The inspector texture is kept so it can be shown again on sign-out.
-        defaultavi = avatarImg.texture;
+        defaultAvatar = avatarImg.texture;
         MyWindow.title.text = "Share";
         MyWindow.OKButton.GetComponentInChildren<Text>().text = "RETURN";
 
@@ -28,7 +28,7 @@ public class GOSocialPage : ModalPage
 
     void OnAuthChanged(bool loggedIn)
     {
-        avatarImg.texture = SocialManager.platform.IsLoggedIn ? SocialManager.platform.LocalUser.Picture : defaultavi;
+        avatarImg.texture = SocialManager.platform.IsLoggedIn ? SocialManager.platform.LocalUser.Picture : defaultAvatar;
         loginBtnText.text = Social.localUser.authenticated ? "Sign Out" : "Sign In";
     }
 

@@ -38,9 +38,9 @@ public class HighscorePage : ModalPage
         // result keeps what was shown.
         if (scores.Length > 0)
         {
-            var transform1 = this.transform.Find("BottomPanel");
-            var transform2 = transform1.Find("defaultPanel");
-            transform2.gameObject.SetActive(false);
+            var bottomPanel = this.transform.Find("BottomPanel");
+            var defaultPanel = bottomPanel.Find("defaultPanel");
+            defaultPanel.gameObject.SetActive(false);
             foreach (Transform child in scoreContainer)
             {
                 Destroy(child.gameObject);

@@ -13,7 +13,7 @@ public class MainMenu : MonoBehaviour
     public RectTransform selected;
     public RawImage avatarImage;
     public Text loginText;
-    Texture defaultavi;
+    Texture defaultAvatar;
     Coroutine loadLevel;
 
     // Use this for initialization

@@ -120,13 +120,13 @@ public class PausePage : ModalPage {
             tutDescriptions[i].gameObject.SetActive(false);
         }
 
-        int tex = (int)System.Enum.Parse(typeof(TutSelection), txt);
+        int index = (int)System.Enum.Parse(typeof(TutSelection), txt);
         
-        tutLabels[tex].color = selectColor;
-        tutAnimations[tex].SetActive(true);
-        tutDescriptions[tex].gameObject.SetActive(true);
+        tutLabels[index].color = selectColor;
+        tutAnimations[index].SetActive(true);
+        tutDescriptions[index].gameObject.SetActive(true);
         // The selector is placed slightly to the right of the chosen label.
-        selector.transform.position = tutLabels[tex].transform.position + new Vector3(0.0825f, -0, 0);
+        selector.transform.position = tutLabels[index].transform.position + new Vector3(0.0825f, 0, 0);
 
     }
     #endregion

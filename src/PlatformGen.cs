@@ -192,7 +192,7 @@ public class PlatformGen : MonoBehaviour {
 
     private void InstantiateProp(BiomeData.PropData propdata, PlatformTile tileToSpawnOn)
     {
-        var prefab = propdata.prop.GetPrefab(); ;
+        var prefab = propdata.prop.GetPrefab();
 
         var parent = prefab.attachToPlatform ? tileToSpawnOn.transform : transform;
         Vector3 position = tileToSpawnOn.transform.position + new Vector3(0, 0.1f, 0);
@@ -213,10 +213,10 @@ public class PlatformGen : MonoBehaviour {
 
         // The prop fits only if platform colliders are found under both edges of its sprite,
         // within a 0.03 radius.
-        var left = Physics2D.OverlapCircle(new Vector2(position.x + propSprite.bounds.extents.x ,position.y), footDist, platformMask);
-        var right = Physics2D.OverlapCircle(new Vector2(position.x - propSprite.bounds.extents.x,position.y), footDist, platformMask);
+        var right = Physics2D.OverlapCircle(new Vector2(position.x + propSprite.bounds.extents.x ,position.y), footDist, platformMask);
+        var left = Physics2D.OverlapCircle(new Vector2(position.x - propSprite.bounds.extents.x,position.y), footDist, platformMask);
 
-        if (left == null || right == null)
+        if (right == null || left == null)
             return false;
 
 

@@ -8,14 +8,14 @@ public class SocialLoginButton : MonoBehaviour {
 
     public Image avatarImg;
     public Text loginTxt;
-    Sprite defaultavi;
+    Sprite defaultAvatar;
     public UnityEvent onPostLogin;
     public UnityEvent notLoggedIn;
 
     // Use this for initialization
     void Start() {
         // The inspector sprite is kept so it can be shown again on sign-out.
-        defaultavi = avatarImg.sprite;
+        defaultAvatar = avatarImg.sprite;
         UpdateLoginStatus(SocialManager.IsLoggedIn);
         Button button = GetComponent<Button>();
         button.onClick.AddListener(OnClick);
@@ -50,11 +50,11 @@ public class SocialLoginButton : MonoBehaviour {
                     }
                 }
                 else {
-                    avatarImg.sprite = defaultavi;
+                    avatarImg.sprite = defaultAvatar;
                 }
             }
             else {
-                avatarImg.sprite = defaultavi;
+                avatarImg.sprite = defaultAvatar;
             }
         }
         if(loginTxt != null) {

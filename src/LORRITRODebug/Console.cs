@@ -120,7 +120,7 @@ namespace LORRITRODebug
         {
             int Padding = 40;
 
-            Color bg_rs = GUI.color;
+            Color savedColor = GUI.color;
             // Collapsed mode makes the panel frame invisible but still draws the latest entry.
             GUI.color = expanded ? GUI.color : Color.clear;
             GUI.contentColor = Color.white;
@@ -135,7 +135,7 @@ namespace LORRITRODebug
             int c = expanded ? inst.logEntries.Count : 1;
             UnityEngine.Object context = LastLogEntry == null ? null : LastLogEntry.context;
             consoleScroll = GUILayout.BeginScrollView(consoleScroll, GUILayout.Height(300));
-            GUI.color = bg_rs;
+            GUI.color = savedColor;
             DrawGUIContextHeader(LastLogEntry, 0);
             for (int i = 0; i < c; i++)
             {

@@ -244,10 +244,10 @@ namespace LORRITRODebug
                 }
                 GUILayout.EndHorizontal();
                 DrawRanksGUI();
-                DrawAbillityGUI();
+                DrawAbilityGUI();
             }
 
-            private void DrawAbillityGUI()
+            private void DrawAbilityGUI()
             {
                 if (AbilityManager.inst == null) return;
 
@@ -323,10 +323,10 @@ namespace LORRITRODebug
             /// </summary>
             void MoveElevation(int floors)
             {
-                Player _player = FindObjectOfType<Player>();
-                if (_player != null)
+                Player player = FindObjectOfType<Player>();
+                if (player != null)
                 {
-                    _player.transform.position -= Vector3.up * GameManager.inst.descentHeight * floors;
+                    player.transform.position -= Vector3.up * GameManager.inst.descentHeight * floors;
                 }
             }
 
@@ -336,13 +336,13 @@ namespace LORRITRODebug
                 // Recounted on every toggle. The total reflects particles alive at the moment of
                 // the call.
                 _particleCount = 0;
-                foreach (ParticleSystem _p in particles)
+                foreach (ParticleSystem particle in particles)
                 {
                     if (enabled)
-                        _p.Play();
+                        particle.Play();
                     else
-                        _p.Stop();
-                    _particleCount += _p.particleCount;
+                        particle.Stop();
+                    _particleCount += particle.particleCount;
                 }
             }
 
@@ -496,7 +496,7 @@ namespace LORRITRODebug
                 if (fb.IsLoggedIn)
                 foreach (KeyValuePair<string, bool> p in fb.perms)
                 {
-                    perms += "\n" + p.Key + " " + p.Value + string.Empty;
+                    perms += "\n" + p.Key + " " + p.Value;
                 }
 
                 GUILayout.TextField("Name: " + (foundUser ? fb.LocalUser.Name : "N/A") +
@@ -772,11 +772,11 @@ namespace LORRITRODebug
 
         private void DrawVersionNumber()
         {
-            GUIStyle console_btn = new GUIStyle("label");
+            GUIStyle versionStyle = new GUIStyle("label");
 
             // Tapping the version label toggles debug mode unless DebugLocked is set. This gives
             // touch devices a way in without F1.
-            if (GUI.Button(new Rect(0, Height - 35, 100, 20), "V" + LORRITRO.CFG.CFG.VersionNumber, console_btn))
+            if (GUI.Button(new Rect(0, Height - 35, 100, 20), "V" + LORRITRO.CFG.CFG.VersionNumber, versionStyle))
             {
                 if (!DebugLocked)
                     DebugMode = !DebugMode;
@@ -812,10 +812,10 @@ namespace LORRITRODebug
         }
         void DrawFPS()
         {
-            GUIStyle console_btn = new GUIStyle("label");
-            console_btn.fontSize = 25;
+            GUIStyle fpsStyle = new GUIStyle("label");
+            fpsStyle.fontSize = 25;
             GUI.contentColor = Color.white;
-            GUILayout.Label("FPS: " + FPS, console_btn, GUILayout.Width(100));
+            GUILayout.Label("FPS: " + FPS, fpsStyle, GUILayout.Width(100));
 
             Rect r = GUILayoutUtility.GetLastRect();
 
@@ -959,9 +959,9 @@ namespace LORRITRODebug
         /// </summary>
         static T DrawEnumSelection<T>(T enumVal)
         {
-            GUIStyle bt = new GUIStyle("button");
-            bt.fixedHeight = 50;
-            bt.fontSize = 30;
+            GUIStyle buttonStyle = new GUIStyle("button");
+            buttonStyle.fixedHeight = 50;
+            buttonStyle.fontSize = 30;
             GUILayout.BeginHorizontal();
 
             string[] names = Enum.GetNames(typeof(T));
@@ -970,7 +970,7 @@ namespace LORRITRODebug
             for (int i = 0; i < names.Length; i++)
             {
                 GUI.contentColor = enumVal.Equals(values.GetValue(i)) ? Color.white : Color.grey;
-                if (GUILayout.Button(names[i], bt))
+                if (GUILayout.Button(names[i], buttonStyle))
                 {
                     enumVal = (T)values.GetValue(i);
                 }

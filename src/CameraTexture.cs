@@ -48,10 +48,7 @@ public class CameraTexture : MonoBehaviour {
 
         // Divides by the size to get 0..1 viewport coordinates for the camera that renders into
         // this texture.
-        Vector3 viewport = new Vector3(pos.x / rect.rect.width, pos.y / rect.rect.height, 0);
-
-        Vector3 screenPoint = new Vector3(viewport.x, viewport.y, 0);
-        return screenPoint;
+        return new Vector3(pos.x / rect.rect.width, pos.y / rect.rect.height, 0);
     }
 
     public void OnPointerDown(BaseEventData e) {

@@ -83,7 +83,7 @@ public class DragInputs : MonoBehaviour
 
         //disable eventtriggers
         nubEvents = stickBtn.GetComponentInChildren<EventTrigger>(true);
-        nubEvents.GetComponent<EventTrigger>().enabled = false;
+        nubEvents.enabled = false;
         nubEvents.GetComponent<Button>().enabled = false;
         stickEv = stickBtn.gameObject.AddComponent<EventTrigger>();
 
@@ -131,7 +131,7 @@ public class DragInputs : MonoBehaviour
         Destroy(abilityEv);
         Destroy(stickEv);
         nubEvents.GetComponent<Button>().enabled = true;
-        nubEvents.GetComponent<EventTrigger>().enabled = true;
+        nubEvents.enabled = true;
 
 
         fireBtn.gameObject.SetActive(fireVis);

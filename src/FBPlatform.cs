@@ -158,7 +158,7 @@ public class FBPlatform : ISocialImplementation {
     IEnumerator LoadImage(string url, Action<Texture> loadedImage) {
         var www = new WWW(url);
         yield return www;
-        loadedImage((Texture)www.texture);
+        loadedImage(www.texture);
     }
 
     public Dictionary<string, bool> perms = new Dictionary<string, bool>();

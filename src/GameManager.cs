@@ -340,22 +340,22 @@ public class GameManager : MonoBehaviour
         }
 
 
-        Player ply = Instantiate<Player>(playerPrefab, husk.transform.position, Quaternion.identity);
+        Player newPlayer = Instantiate(playerPrefab, husk.transform.position, Quaternion.identity);
 
         // The camera and companion have to be pointed at the new player, or they keep following
         // the destroyed one.
-        cam.follow = ply.transform;
+        cam.follow = newPlayer.transform;
 
-        GameManager.player = ply.GetComponent<Player>();
+        GameManager.player = newPlayer;
 
 
         //Setup Companion's target
         var comp = Object.FindObjectOfType<Companion>();
-        comp.target = comp.defaultTarget = ply.transform;
+        comp.target = comp.defaultTarget = newPlayer.transform;
 
         //Destroy the Corpse
-        Destroy(husk.gameObject);
-        Destroy(angel.gameObject);
+        Destroy(husk);
+        Destroy(angel);
 
         if (onNewGame != null)
             onNewGame();

@@ -94,9 +94,7 @@ public class Highscores : ScriptableObject {
 
 			foreach (var item in Scores) {
 
-				Score score = item;
-
-				FetchFacebookInfo (item.user_id, score, () => { });
+				FetchFacebookInfo (item.user_id, item, () => { });
 			}
 
 		});

@@ -38,7 +38,7 @@ public class ModalPage : MonoBehaviour
         // there is no such child, the title is left unchanged.
         var t = transform.parent.parent.Find("Title");
         if (t != null)
-            t.GetComponent<UnityEngine.UI.Text>().text = title;
+            t.GetComponent<Text>().text = title;
     }
     
     private void OnDestroy()

@@ -58,7 +58,7 @@ public class ObjectPooler : MonoBehaviour
 
         newObj.transform.SetParent(parent);
         newObj.transform.SetPositionAndRotation(position, rotation);
-        newObj.gameObject.SetActive(true);
+        newObj.SetActive(true);
 
 
         return newObj;
@@ -153,7 +153,7 @@ public class ObjectPool
 
         for(int i = 0; i < size; i++)
         {
-            var go = Object.Instantiate<GameObject>(prefab, Vector3.zero, Quaternion.identity, container);
+            var go = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity, container);
             if (go == null)
                 continue;
             go.SetActive(false);

@@ -81,7 +81,7 @@ public class PopupManager : ScriptableObject
         medalPopup.name = achievment.title;
         // Moves the popup under a sibling of its canvas named "FullScreen".
         var parenttf = medalPopup.transform.parent.parent.Find("FullScreen");
-        medalPopup.transform.SetParent(parenttf);;
+        medalPopup.transform.SetParent(parenttf);
         var popup = medalPopup.GetComponentInChildren<MedalPopup>();
         popup.SetMedal(achievment);
         // The lifetime grows with the number of queued items. For example, 3 children gives 5

@@ -100,9 +100,9 @@ public class Ranks : ScriptableObject
 	/// With 250 experience and a nextLevel of 1000, this gives 0.25.
 	/// </summary>
 	public float ExpProgress{ 
-		get{ return (float)Exp / (float)NextLevel; }
+		get{ return (float)Exp / NextLevel; }
 		set {
-			experience = (int)((float)NextLevel * value);
+			experience = (int)(NextLevel * value);
 		}
 	}
 
@@ -117,7 +117,7 @@ public class Ranks : ScriptableObject
     public int GetLvExp(int lv)
     { 
 
-        return (int)(experienceCurve.Evaluate(lv));
+        return (int)experienceCurve.Evaluate(lv);
     }
 
     /// <summary>
@@ -165,7 +165,7 @@ public class Ranks : ScriptableObject
         if (rank >= ranks.Count - 1)
             return;
 
-        var nextRank = ranks[(rank + 1)];
+        var nextRank = ranks[rank + 1];
 
         if(newLevel >= nextRank.level)
         {

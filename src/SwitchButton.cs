@@ -14,15 +14,15 @@ public class SwitchButton : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        rect = transform.GetComponent<RectTransform>();
-        Button button = transform.GetComponent<Button>();
+        rect = GetComponent<RectTransform>();
+        Button button = GetComponent<Button>();
         button.onClick.AddListener(OnClick);
     }
 	
 	// Update is called once per frame
 	void Update () {
         // Off rests at x 0 and on at half the button width.
-        Vector3 goal = new Vector3((value) ? (rect.rect.width / 2f) * 1f : 0, 0, 0);
+        Vector3 goal = new Vector3(value ? rect.rect.width / 2f : 0, 0, 0);
         // Each frame keeps 75% of the current position and moves 25% toward the goal, giving an
         // ease-out; the speed depends on frame rate.
         higlightRect.anchoredPosition = Vector3.Lerp(goal, higlightRect.anchoredPosition, 0.25f);

@@ -176,7 +176,6 @@ namespace LORRITRO.MobileInput
             {
                 animDelay = 1;
                 inputMode = mode;
-                string[] panels = {"inputs_touch", "inputs_swipe", "inputs_tilt"};
             }
         }
 

@@ -81,7 +81,6 @@ public class GameManager : MonoBehaviour
         if (inst != this)
             return;
         Application.targetFrameRate = 30;
-        inst = this;        
 
         GameOver = false;
 

@@ -130,11 +130,7 @@ public class GOMainPage : ModalPage
         // once the experience the tally has not given yet.
         stopTally = true;
         expEarned = CFG.Stats.ExpSum;
-        if (expEarned > GameManager.inst.expGiven)
-        {
-            GameManager.inst.Ranks.GiveExp(expEarned - GameManager.inst.expGiven);
-            GameManager.inst.expGiven = expEarned;
-        }
+        GiveExpUpTo(expEarned);
         scoreEarned = GameManager.Score;
         txtScore.text = string.Format("{0}", GameManager.Score);
         txtExp.text = string.Format("{0}", expEarned);
@@ -197,13 +193,8 @@ public class GOMainPage : ModalPage
 
                 if (!stopTally)
                 {
-                    // The rank receives the exp shown so far, less what it was given before.
-                    // expGiven tracks the total to guard against giving it twice.
-                    if ((int)tempExp > GameManager.inst.expGiven)
-                    {
-                        GameManager.inst.Ranks.GiveExp((int)tempExp - GameManager.inst.expGiven);
-                        GameManager.inst.expGiven = (int)tempExp;
-                    }
+                    // The rank receives the exp shown so far.
+                    GiveExpUpTo((int)tempExp);
                 }
                 expSlider.value = GameManager.inst.Ranks.ExpProgress;
 
@@ -220,6 +211,19 @@ public class GOMainPage : ModalPage
         if (callback != null)
         {
             callback();
+        }
+    }
+
+    /// <summary>
+    /// Gives the rank what it has not been given yet of total; expGiven tracks the total to guard
+    /// against giving it twice.
+    /// </summary>
+    void GiveExpUpTo(int total)
+    {
+        if (total > GameManager.inst.expGiven)
+        {
+            GameManager.inst.Ranks.GiveExp(total - GameManager.inst.expGiven);
+            GameManager.inst.expGiven = total;
         }
     }
 

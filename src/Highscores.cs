@@ -343,19 +343,22 @@ public class Highscores : ScriptableObject {
 	/// <param name="callback">Callback.</param>
 	void WebPost(string uri, WWWForm postData, Action<string> callback)
 	{
-		// A ScriptableObject cannot run coroutines, so a temporary GameObject hosts it. The object
-		// is destroyed inside the callback, which gets null text when the request fails.
 		var webRequest = UnityWebRequest.Post (uri,postData);
 
-		var tmp = new GameObject("webRequest", new Type[]{typeof(DummyBehaviour)});
-
-		tmp.GetComponent<DummyBehaviour> ().StartCoroutine (WebRequest(webRequest, (string text) => { if (text != null) callback(text); GameObject.DestroyImmediate(tmp, true); }));
+		StartWebRequest(webRequest, callback);
 	}
 
 	void WebGet(string uri, Action<string> callback)
 	{
 		var webRequest = UnityWebRequest.Get (uri);
 
+		StartWebRequest(webRequest, callback);
+	}
+
+	void StartWebRequest(UnityWebRequest webRequest, Action<string> callback)
+	{
+		// A ScriptableObject cannot run coroutines, so a temporary GameObject hosts it. The object
+		// is destroyed inside the callback, which gets null text when the request fails.
 		var tmp = new GameObject("webRequest", new Type[]{typeof(DummyBehaviour)});
 
 		tmp.GetComponent<DummyBehaviour> ().StartCoroutine (WebRequest(webRequest, (string text) => { if (text != null) callback(text); GameObject.DestroyImmediate(tmp, true); }));

@@ -58,23 +58,12 @@ public class PopupManager : ScriptableObject
     }
     public void ShowNewRank()
     {
-        // Creates a separate popup for the rank page, then restores the previously tracked popup
-        // so that closing actions still target it.
-        var _cachedPopup = _basicPopupInst;
-        _basicPopupInst = null;
-        ShowPopup(blankPopup, newRankPage);
-        _basicPopupInst = _cachedPopup;
+        ShowSeparatePopup(blankPopup, newRankPage);
     }
     
     public void ShowAchievement(MedalData achievment)
     {
-        // Creates a separate popup for the medal, then restores the previously tracked popup so
-        // that closing actions and new pages still target it.
-        var _cachedPopup = _basicPopupInst;
-        _basicPopupInst = null;
-        ShowPopup(achievementPopup);
-        var medalPopup = _basicPopupInst;
-        _basicPopupInst = _cachedPopup;
+        var medalPopup = ShowSeparatePopup(achievementPopup);
         // If ShowPopup failed, medalPopup is null and the method stops here.
         if (medalPopup == null || achievment == null)
             return;
@@ -115,10 +104,7 @@ public class PopupManager : ScriptableObject
 
     public void ShowSharePage()
     {
-        var _cachedPopup = _basicPopupInst;
-        _basicPopupInst = null;
-        ShowPopup(blankPopup, sharePage);
-        _basicPopupInst = _cachedPopup;
+        ShowSeparatePopup(blankPopup, sharePage);
     }
     public void ShowCredits()
     {
@@ -174,6 +160,20 @@ public class PopupManager : ScriptableObject
     public void LoadScene(int index)
     {
         SceneManager.LoadSceneAsync(index);
+    }
+
+    /// <summary>
+    /// Creates a separate popup, then restores the previously tracked popup so that closing
+    /// actions and new pages still target it. Returns the new popup, or null if ShowPopup failed.
+    /// </summary>
+    GameObject ShowSeparatePopup(GameObject popupPrefab, ModalPage pagePrefab = null)
+    {
+        var _cachedPopup = _basicPopupInst;
+        _basicPopupInst = null;
+        ShowPopup(popupPrefab, pagePrefab);
+        var shownPopup = _basicPopupInst;
+        _basicPopupInst = _cachedPopup;
+        return shownPopup;
     }
 
     private void ShowPopup(GameObject popupPrefab, ModalPage pagePrefab = null)
